@@ -1,4 +1,3 @@
-using IBIS.DataStore;
 using MongoDB.Bson;
 using System;
 using System.Collections.Generic;

@@ -70,27 +70,27 @@ namespace SmartReports {
             DataTable table = this.CreateTable();
             // The first Information record supplies the site time zone; when its TimeZone is null
             // the report falls back to "GMT Standard Time".
-            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All().FirstOrDefault().TimeZone ?? "GMT Standard Time");
+            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault().TimeZone ?? "GMT Standard Time");
             // End is exclusive, so consecutive ranges such as midnight to midnight never count a
             // reprint twice.
-            var reprints = _dataStore.ReprintList.All().Where(doc => doc.Time >= startUTC && doc.Time < endUTC).OrderBy(doc => doc.Time);
+            var reprints = _dataStore.ReprintList.All<Reprint>().Where(doc => doc.Time >= startUTC && doc.Time < endUTC).OrderBy(doc => doc.Time);
             this.FillTable(table, tzi, startUTC, reprints);
             return table;
         }
 
         public void UpdateTable() {
-            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All().FirstOrDefault().TimeZone ?? "GMT Standard Time");
+            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault().TimeZone ?? "GMT Standard Time");
             // The last row's Date holds local time, so it is converted back to UTC before use; an
             // empty table starts from 1 Jan 2005.
             DateTime lastTableDate = TimeZoneInfo.ConvertTimeToUtc(this.GetTable.Rows.Count > 0 ? (DateTime)this.GetTable.Rows[this.GetTable.Rows.Count - 1][0] : new DateTime(2005, 1, 1), tzi);
-            Reprint lastSummary = _dataStore.ReprintList.All().OrderByDescending(doc => doc.Time).FirstOrDefault();
+            Reprint lastSummary = _dataStore.ReprintList.All<Reprint>().OrderByDescending(doc => doc.Time).FirstOrDefault();
             DateTime dtLimit = new DateTime(2005, 1, 1);
             if (lastSummary != null) {
                 // Only the 30 days before the newest reprint are reloaded, so the grid never grows
                 // past that window.
                 dtLimit = lastSummary.Time.Subtract(new TimeSpan(30, 0, 0, 0));
             }
-            var reprints = _dataStore.ReprintList.All().Where(doc => doc.Time >= dtLimit).OrderBy(doc => doc.Time);
+            var reprints = _dataStore.ReprintList.All<Reprint>().Where(doc => doc.Time >= dtLimit).OrderBy(doc => doc.Time);
             this.FillTable(this.GetTable, tzi, lastTableDate, reprints);
         }
 

@@ -46,24 +46,24 @@ namespace SmartReports {
 
         public DataTable GetData(DateTime startUTC, DateTime endUTC) {
             DataTable table = this.CreateTable();
-            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All().FirstOrDefault().TimeZone ?? "GMT Standard Time");
-            var summariesByHour = _dataStore.OutputSummary.All().Where(doc => doc.HourFrom >= startUTC && doc.HourFrom < endUTC).OrderBy(doc => doc.HourFrom);
+            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault().TimeZone ?? "GMT Standard Time");
+            var summariesByHour = _dataStore.OutputSummary.All<OutputSummary>().Where(doc => doc.HourFrom >= startUTC && doc.HourFrom < endUTC).OrderBy(doc => doc.HourFrom);
             this.FillTable(table, tzi, startUTC, summariesByHour);
             return table;
         }
 
         public void UpdateTable() {
-            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All().FirstOrDefault().TimeZone ?? "GMT Standard Time");
+            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault().TimeZone ?? "GMT Standard Time");
             // Reads the local Date of the last row back into UTC; an empty table starts from 1 Jan
             // 2005.
             DateTime lastTableDate = TimeZoneInfo.ConvertTimeToUtc(this.GetTable.Rows.Count > 0 ? (DateTime)this.GetTable.Rows[this.GetTable.Rows.Count - 1][0] : new DateTime(2005, 1, 1), tzi);
-            OutputSummary lastSummary = _dataStore.OutputSummary.All().OrderByDescending(doc => doc.HourFrom).FirstOrDefault();
+            OutputSummary lastSummary = _dataStore.OutputSummary.All<OutputSummary>().OrderByDescending(doc => doc.HourFrom).FirstOrDefault();
             DateTime dtLimit = new DateTime(2005, 1, 1);
             if (lastSummary != null) {
                 // Only the 30 days before the newest summary are reloaded.
                 dtLimit = lastSummary.HourFrom.Subtract(new TimeSpan(30, 0, 0, 0));
             }
-            var summariesByHour = _dataStore.OutputSummary.All().Where(doc => doc.HourFrom >= dtLimit).OrderBy(doc => doc.HourFrom);
+            var summariesByHour = _dataStore.OutputSummary.All<OutputSummary>().Where(doc => doc.HourFrom >= dtLimit).OrderBy(doc => doc.HourFrom);
             this.FillTable(this.GetTable, tzi, lastTableDate, summariesByHour);
         }
 

@@ -1,8 +1,4 @@
 using MongoDB.Driver;
-using Oven.Data;
-using OVEN_Master;
-using SmartReports.Data;
-using SmartReports.StatsOven;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -61,7 +57,7 @@ namespace SmartReports.Reports
 
             // Re-reads the summary by Id through the data store so the report uses the stored
             // figures rather than the copy taken when polling.
-            var jobSummary = smartbinder.DataStore.JobSummary.All().Where(s => s.Id == job.Id).FirstOrDefault();
+            var jobSummary = smartbinder.DataStore.JobSummary.All<JobSummary>().Where(s => s.Id == job.Id).FirstOrDefault();
 
             using (var stream = new FileStream(location + "\\Job_" + job.JobID + ".csv", FileMode.Create))
             using (var writer = new StreamWriter(stream))
@@ -88,14 +84,14 @@ namespace SmartReports.Reports
             var start = finish - TimeSpan.FromHours(hours);
 
             // Select all data within that range:
-            var output = smartbinder.DataStore.OutputSummary.All().Where(s => s.HourFrom >= start && s.HourFrom < finish);
+            var output = smartbinder.DataStore.OutputSummary.All<OutputSummary>().Where(s => s.HourFrom >= start && s.HourFrom < finish);
 
             // Generate report
-            var reportSettings = smartbinder.DataStore.ReportSettings.All().FirstOrDefault();
+            var reportSettings = smartbinder.DataStore.ReportSettings.All<ReportInfo>().FirstOrDefault();
 
             // Jobs are placed in the window by their Finish time only, so a job that started
             // before `start` is still included.
-            var jobs = smartbinder.DataStore.JobSummary.All().Where(s => s.Finish >= start && s.Finish < finish).ToList();
+            var jobs = smartbinder.DataStore.JobSummary.All<JobSummary>().Where(s => s.Finish >= start && s.Finish < finish).ToList();
 
             if (!Directory.Exists(reportSettings.TimedReportsLocation))
                 Directory.CreateDirectory(reportSettings.TimedReportsLocation);
@@ -172,7 +168,7 @@ namespace SmartReports.Reports
         /// One CSV row per hourly record. Jobs in a row are those finishing within that hour,
         /// joined by "|". Errors are written as "&lt;hex code&gt; &lt;text&gt; (&lt;count&gt;)".
         /// </summary>
-        private static void GenerateTimeReport(IQueryable<Data.OutputSummary> output, IEnumerable<JobSummary> allJobs, string filepath)
+        private static void GenerateTimeReport(IQueryable<OutputSummary> output, IEnumerable<JobSummary> allJobs, string filepath)
         {
             using (var stream = new FileStream(filepath, FileMode.Create))
             using (var writer = new StreamWriter(stream))
@@ -240,7 +236,7 @@ namespace SmartReports.Reports
         /// The header has a "Job" column, then one column per entry of errorMessages in list order.
         /// Each row gives a job's error counts in those same columns.
         /// </summary>
-        private static void GenerateJobErrorReport(Smartbinder smartbinder, IEnumerable<Data.JobSummary> jobs, string filepath)
+        private static void GenerateJobErrorReport(Smartbinder smartbinder, IEnumerable<JobSummary> jobs, string filepath)
         {
             var row = new StringBuilder();
 
@@ -277,7 +273,7 @@ namespace SmartReports.Reports
 
             // Records with Major 0 are excluded. ToList pulls the matching records into memory
             // before grouping.
-            var errorGroup = smartbinder.DataStore.LogRecords.All().Where(r => r.Time >= start && r.Time <= finish).Where(r => r.Major > 0).ToList().
+            var errorGroup = smartbinder.DataStore.LogRecords.All<DatabaseRecord>().OfType<ErrorRecord>().Where(r => r.Time >= start && r.Time <= finish).Where(r => r.Major > 0).ToList().
                 GroupBy(r => r.Major, r => r.Major, (error, r) => (error, r.Count())).OrderBy(t => t.error).ToList();
 
             for (var i = 0; i < errorMessages.Count; i++)
