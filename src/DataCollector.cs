@@ -268,15 +268,15 @@ namespace SmartReports
                         }
                         else if (messageFromServer[1].ConvertToString() == "e")
                         {
+                            // For an "e" reply, frame [5] carries the error text and [2] the
+                            // remaining file count. Only the file record needs a current file.
                             if(_currentFile != null)
                             {
-                                // For an "e" reply, frame [5] carries the error text and [2] the
-                                // remaining file count. Error is set only when a file is current.
                                 _currentFile.FileError = messageFromServer[5].ConvertToString();
                                 UpdateLogFileRecord(_currentFile);
-                                chunkSummary.RemainingFiles = messageFromServer[2].ConvertToInt32();
-                                chunkSummary.Error = true;
                             }
+                            chunkSummary.RemainingFiles = messageFromServer[2].ConvertToInt32();
+                            chunkSummary.Error = true;
 
                             _dataStore.Log.Warn($"Error reading from log{_currentFile?.LogFile}.txt: {messageFromServer[5].ConvertToString()}");
                         }

@@ -28,28 +28,186 @@ namespace SmartReports
         /// </summary>
         private void InitializeComponent()
         {
+            this.components = new System.ComponentModel.Container();
             this.machineList = new System.Windows.Forms.ListBox();
+            this.machinePanel = new System.Windows.Forms.Panel();
+            this.identityLabel = new System.Windows.Forms.Label();
+            this.identityBox = new System.Windows.Forms.TextBox();
+            this.addressLabel = new System.Windows.Forms.Label();
+            this.addressBox = new System.Windows.Forms.TextBox();
+            this.connectButton = new System.Windows.Forms.Button();
+            this.proxyLabel = new System.Windows.Forms.Label();
+            this.proxyBox = new System.Windows.Forms.TextBox();
+            this.proxyButton = new System.Windows.Forms.Button();
+            this.nameLabel = new System.Windows.Forms.Label();
+            this.nameBox = new System.Windows.Forms.TextBox();
+            this.renameButton = new System.Windows.Forms.Button();
+            this.onlineLabel = new System.Windows.Forms.Label();
+            this.currentLogfileLabel = new System.Windows.Forms.Label();
+            this.lastDataLabel = new System.Windows.Forms.Label();
+            this.refreshTimer = new System.Windows.Forms.Timer(this.components);
+            this.machinePanel.SuspendLayout();
             this.SuspendLayout();
             // 
             // machineList
             // 
+            this.machineList.SelectedIndexChanged += new System.EventHandler(this.machineList_SelectedIndexChanged);
             this.machineList.Dock = System.Windows.Forms.DockStyle.Left;
+            this.machineList.IntegralHeight = false;
+            this.machineList.Size = new System.Drawing.Size(160, 700);
             this.machineList.Name = "machineList";
-            this.machineList.Size = new System.Drawing.Size(160, 600);
-            this.machineList.TabIndex = 0;
+            // 
+            // machinePanel
+            // 
+            this.machinePanel.Controls.Add(this.identityLabel);
+            this.machinePanel.Controls.Add(this.identityBox);
+            this.machinePanel.Controls.Add(this.addressLabel);
+            this.machinePanel.Controls.Add(this.addressBox);
+            this.machinePanel.Controls.Add(this.connectButton);
+            this.machinePanel.Controls.Add(this.proxyLabel);
+            this.machinePanel.Controls.Add(this.proxyBox);
+            this.machinePanel.Controls.Add(this.proxyButton);
+            this.machinePanel.Controls.Add(this.nameLabel);
+            this.machinePanel.Controls.Add(this.nameBox);
+            this.machinePanel.Controls.Add(this.renameButton);
+            this.machinePanel.Controls.Add(this.onlineLabel);
+            this.machinePanel.Controls.Add(this.currentLogfileLabel);
+            this.machinePanel.Controls.Add(this.lastDataLabel);
+            this.machinePanel.Dock = System.Windows.Forms.DockStyle.Top;
+            this.machinePanel.Size = new System.Drawing.Size(940, 64);
+            this.machinePanel.Name = "machinePanel";
+            // 
+            // identityLabel
+            // 
+            this.identityLabel.AutoSize = true;
+            this.identityLabel.Location = new System.Drawing.Point(8, 10);
+            this.identityLabel.Text = "Identity";
+            this.identityLabel.Name = "identityLabel";
+            // 
+            // identityBox
+            // 
+            this.identityBox.Location = new System.Drawing.Point(60, 6);
+            this.identityBox.Size = new System.Drawing.Size(80, 20);
+            this.identityBox.Name = "identityBox";
+            // 
+            // addressLabel
+            // 
+            this.addressLabel.AutoSize = true;
+            this.addressLabel.Location = new System.Drawing.Point(150, 10);
+            this.addressLabel.Text = "Address";
+            this.addressLabel.Name = "addressLabel";
+            // 
+            // addressBox
+            // 
+            this.addressBox.Location = new System.Drawing.Point(205, 6);
+            this.addressBox.Size = new System.Drawing.Size(110, 20);
+            this.addressBox.Name = "addressBox";
+            // 
+            // connectButton
+            // 
+            this.connectButton.Click += new System.EventHandler(this.connectButton_Click);
+            this.connectButton.Location = new System.Drawing.Point(320, 4);
+            this.connectButton.Size = new System.Drawing.Size(75, 24);
+            this.connectButton.Text = "Connect";
+            this.connectButton.Name = "connectButton";
+            // 
+            // proxyLabel
+            // 
+            this.proxyLabel.AutoSize = true;
+            this.proxyLabel.Location = new System.Drawing.Point(410, 10);
+            this.proxyLabel.Text = "Proxy";
+            this.proxyLabel.Name = "proxyLabel";
+            // 
+            // proxyBox
+            // 
+            this.proxyBox.Location = new System.Drawing.Point(450, 6);
+            this.proxyBox.Size = new System.Drawing.Size(110, 20);
+            this.proxyBox.Name = "proxyBox";
+            // 
+            // proxyButton
+            // 
+            this.proxyButton.Click += new System.EventHandler(this.proxyButton_Click);
+            this.proxyButton.Location = new System.Drawing.Point(565, 4);
+            this.proxyButton.Size = new System.Drawing.Size(75, 24);
+            this.proxyButton.Text = "Set proxy";
+            this.proxyButton.Name = "proxyButton";
+            // 
+            // nameLabel
+            // 
+            this.nameLabel.AutoSize = true;
+            this.nameLabel.Location = new System.Drawing.Point(8, 40);
+            this.nameLabel.Text = "Name";
+            this.nameLabel.Name = "nameLabel";
+            // 
+            // nameBox
+            // 
+            this.nameBox.Location = new System.Drawing.Point(60, 36);
+            this.nameBox.Size = new System.Drawing.Size(80, 20);
+            this.nameBox.Name = "nameBox";
+            // 
+            // renameButton
+            // 
+            this.renameButton.Click += new System.EventHandler(this.renameButton_Click);
+            this.renameButton.Location = new System.Drawing.Point(145, 34);
+            this.renameButton.Size = new System.Drawing.Size(75, 24);
+            this.renameButton.Text = "Rename";
+            this.renameButton.Name = "renameButton";
+            // 
+            // onlineLabel
+            // 
+            this.onlineLabel.AutoSize = true;
+            this.onlineLabel.Location = new System.Drawing.Point(235, 40);
+            this.onlineLabel.Name = "onlineLabel";
+            // 
+            // currentLogfileLabel
+            // 
+            this.currentLogfileLabel.AutoSize = true;
+            this.currentLogfileLabel.Location = new System.Drawing.Point(300, 40);
+            this.currentLogfileLabel.Name = "currentLogfileLabel";
+            // 
+            // lastDataLabel
+            // 
+            this.lastDataLabel.AutoSize = true;
+            this.lastDataLabel.Location = new System.Drawing.Point(420, 40);
+            this.lastDataLabel.Name = "lastDataLabel";
+            // 
+            // refreshTimer
+            // 
+            this.refreshTimer.Tick += new System.EventHandler(this.refreshTimer_Tick);
+            this.refreshTimer.Enabled = true;
+            this.refreshTimer.Interval = 2000;
             // 
             // Form1
             // 
-            this.ClientSize = new System.Drawing.Size(1000, 600);
+            this.ClientSize = new System.Drawing.Size(1100, 700);
+            this.Controls.Add(this.machinePanel);
             this.Controls.Add(this.machineList);
             this.Name = "Form1";
             this.Text = "SmartReports";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
+            this.machinePanel.ResumeLayout(false);
+            this.machinePanel.PerformLayout();
             this.ResumeLayout(false);
         }
 
         #endregion
 
         internal System.Windows.Forms.ListBox machineList;
+        internal System.Windows.Forms.Panel machinePanel;
+        internal System.Windows.Forms.Label identityLabel;
+        internal System.Windows.Forms.TextBox identityBox;
+        internal System.Windows.Forms.Label addressLabel;
+        internal System.Windows.Forms.TextBox addressBox;
+        internal System.Windows.Forms.Button connectButton;
+        internal System.Windows.Forms.Label proxyLabel;
+        internal System.Windows.Forms.TextBox proxyBox;
+        internal System.Windows.Forms.Button proxyButton;
+        internal System.Windows.Forms.Label nameLabel;
+        internal System.Windows.Forms.TextBox nameBox;
+        internal System.Windows.Forms.Button renameButton;
+        internal System.Windows.Forms.Label onlineLabel;
+        internal System.Windows.Forms.Label currentLogfileLabel;
+        internal System.Windows.Forms.Label lastDataLabel;
+        internal System.Windows.Forms.Timer refreshTimer;
     }
 }

@@ -1,5 +1,6 @@
 using IBIS.Logging;
 using MongoDB.Driver;
+using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
@@ -8,7 +9,8 @@ using System.Windows.Forms;
 namespace SmartReports
 {
     /// <summary>
-    /// Main window: the machines found in MongoDB, one Smartbinder each.
+    /// Main window: the machines found in MongoDB, one Smartbinder each, and the selected
+    /// machine's connection.
     /// </summary>
     public partial class Form1 : Form
     {
@@ -27,10 +29,73 @@ namespace SmartReports
             }
         }
 
+        private Smartbinder Selected => machineList.SelectedItem as Smartbinder;
+
         private void AddMachine(Smartbinder binder)
         {
             _binders.Add(binder);
             machineList.Items.Add(binder);
+        }
+
+        /// <summary>
+        /// An NSnnn identity is machine SBnnn reached through the proxy.
+        /// </summary>
+        private void connectButton_Click(object sender, EventArgs e)
+        {
+            var identity = identityBox.Text.Trim();
+            var serial = identity.StartsWith("NS") ? "SB" + identity.Substring(2) : identity;
+            var binder = _binders.FirstOrDefault(b => b.SerialNumber == serial);
+            if (binder == null)
+            {
+                binder = new Smartbinder(_client, identity, _log);
+                AddMachine(binder);
+                if (proxyBox.Text != string.Empty)
+                {
+                    binder.ProxyAddress = proxyBox.Text;
+                }
+            }
+            binder.ConnectTo(addressBox.Text.Trim(), string.Empty);
+            machineList.SelectedItem = binder;
+        }
+
+        private void proxyButton_Click(object sender, EventArgs e)
+        {
+            foreach (var binder in _binders)
+            {
+                binder.ProxyAddress = proxyBox.Text.Trim();
+            }
+        }
+
+        private void renameButton_Click(object sender, EventArgs e)
+        {
+            var binder = Selected;
+            if (binder != null)
+            {
+                binder.DisplayName = nameBox.Text;
+                machineList.Items[machineList.SelectedIndex] = binder;
+            }
+        }
+
+        private void machineList_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            nameBox.Text = Selected?.DisplayName;
+            RefreshMachine();
+        }
+
+        private void refreshTimer_Tick(object sender, EventArgs e)
+        {
+            RefreshMachine();
+        }
+
+        private void RefreshMachine()
+        {
+            var binder = Selected;
+            if (binder != null)
+            {
+                onlineLabel.Text = binder.Online ? "Online" : "Offline";
+                currentLogfileLabel.Text = "Log file: " + binder.CurrentLogfile;
+                lastDataLabel.Text = "Last data: " + binder.TimeofLastData;
+            }
         }
 
         private void Form1_FormClosing(object sender, FormClosingEventArgs e)

@@ -67,7 +67,7 @@ namespace SmartReports
             {
                 // An existing record needs updating:
                 Information.UseProxy = true;
-                _dataStore.Information.AddAsync(Information);
+                _dataStore.Information.FindOneAndReplaceAsync<SmartBinderInfo>(doc => doc.Id == Information.Id, Information);
             }
             else if (Information.UseProxy && !_useProxy)
             {

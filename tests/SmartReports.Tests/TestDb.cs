@@ -2,6 +2,8 @@ using IBIS.Logging;
 using MongoDB.Driver;
 using System;
 using System.Configuration;
+using System.IO;
+using System.Linq;
 using System.Threading;
 using Xunit;
 
@@ -18,6 +20,20 @@ namespace SmartReports.Tests
             new MongoClient(ConfigurationManager.ConnectionStrings["MongoDB"].ConnectionString);
 
         public static readonly Logger Log = new Logger();
+
+        /// <summary>
+        /// A new folder holding log1.txt, log2.txt, ... with the given lines, each ended by CRLF.
+        /// </summary>
+        public static string LogFolder(params string[][] files)
+        {
+            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            for (int i = 0; i < files.Length; i++)
+            {
+                File.WriteAllText(Path.Combine(folder, $"log{i + 1}.txt"), string.Join("", files[i].Select(l => l + "\r\n")));
+            }
+            return folder;
+        }
 
         public static string NewSerial() => "SB" + Guid.NewGuid().ToString("N").Substring(0, 10);
 

@@ -1,0 +1,90 @@
+using System;
+using System.Linq;
+using System.Text;
+using Xunit;
+
+namespace SmartReports.Tests
+{
+    public class ParsingTests
+    {
+        static LogFileRecord File(string version) =>
+            new LogFileRecord(new[] { version, "SB", "12-01-2026", "08:00:00" }, "log3.txt", TimeZoneInfo.Utc);
+
+        static IBISLogRecord Line(LogFileRecord file, string line) => new IBISLogRecord(line.Split(';'), file);
+
+        [Fact]
+        public void FormatAndFileNumberComeFromVersionAndName()
+        {
+            Assert.Equal(LogFileRecord.RecordFormat.V5, File("3.5.2").Format);
+            Assert.Equal(LogFileRecord.RecordFormat.V6, File("6.6.0").Format);
+            Assert.Equal(LogFileRecord.RecordFormat.V7, File("7.1.2").Format);
+            Assert.Equal(12, LogFileRecord.GetLogFileNumber("log12.txt"));
+            Assert.Equal(0, LogFileRecord.GetLogFileNumber("logx.txt"));
+        }
+
+        [Fact]
+        public void V6SheetFieldsSitTwoFurtherRight()
+        {
+            var v7 = Line(File("7.1.2"), "10.0;S;id;OK;1;2;0;0;500;210").ConvertToSheetRecord();
+            var v6 = Line(File("6.6.0"), "10.0;S;id;OK;1;2;0;0;x;x;500;210").ConvertToSheetRecord();
+            Assert.Equal((500L, 210), (v7.Encoder, v7.LengthB1));
+            Assert.Equal((500L, 210), (v6.Encoder, v6.LengthB1));
+        }
+
+        [Fact]
+        public void DeliveryLayoutsAndHexErrorCodes()
+        {
+            var file = File("7.1.2");
+            var longer = Line(file, "10.0;D;id;3327;4;0;0;2").ConvertToDeliveryRecord();
+            var shorter = Line(file, "10.0;D;3327;4;0;id;2").ConvertToDeliveryRecord();
+            foreach (var d in new[] { longer, shorter })
+            {
+                Assert.Equal(("id", 3327, 4, 2), (d.IBISId, d.Status, d.Integrity, d.Sheets));
+            }
+            Assert.Null(Line(file, "10.0;D0;id;3327;0;4;0;JOB7;").ConvertToDeliveryRecord_0().BookId);
+            Assert.Equal(new[] { "B1" }, Line(file, "10.0;D0;id;3327;0;4;0;JOB7;B1").ConvertToDeliveryRecord_0().BookId);
+
+            var error = Line(file, "10.0;E3;1A;ff").ConvertToErrorRecord();
+            Assert.Equal((26, 255), (error.Major, error.Minor));
+        }
+
+        [Fact]
+        public void RunRecordsForV7AndOlderFormats()
+        {
+            var v7 = File("7.1.2");
+            Assert.Equal(1, Line(v7, "10.0;F;3;4").ConvertToRunRecord().Run);
+            Assert.Equal(0, Line(v7, "10.0;F;4;6").ConvertToRunRecord().Run);
+            Assert.Null(Line(v7, "10.0;F;3;6").ConvertToRunRecord());
+
+            var v5 = File("5.5.0");
+            Assert.Equal(1, Line(v5, "10.0;F;IN;3;4").ConvertToRunRecord().Run);
+            Assert.Equal(0, Line(v5, "10.0;FIN;IN;5;6").ConvertToRunRecord().Run);
+            Assert.Null(Line(v5, "10.0;F;3;4;6").ConvertToRunRecord());
+        }
+
+        [Fact]
+        public void RecordTimesRollOverMidnightOrAreAbsolute()
+        {
+            var file = File("7.1.2");
+            var late = Line(file, "86000.0;S");
+            file.PreviousRecord = late;
+            var early = Line(file, "10.0;S");
+            Assert.Equal(new DateTime(2026, 12, 1, 23, 53, 20), late.RecordTimeUtc);
+            Assert.Equal(new DateTime(2026, 12, 2, 0, 0, 10), early.RecordTimeUtc);
+
+            var absolute = Line(file, "13400000000.5;S");
+            Assert.Equal(new DateTime(1601, 1, 1).AddSeconds(13400000000.5), absolute.RecordTimeUtc);
+            Assert.Equal(1, file.AddDays);
+        }
+
+        [Fact]
+        public void LineReaderDropsAnUnterminatedLastLine()
+        {
+            using (var reader = new LineReader())
+            {
+                var lines = reader.GetAllLines(Encoding.ASCII.GetBytes("a;1\r\nb;2\r\nc;3")).ToList();
+                Assert.Equal(new[] { "a;1", "b;2" }, lines);
+            }
+        }
+    }
+}
