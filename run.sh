@@ -8,7 +8,7 @@ cd "$(dirname "$0")"
 export MONO_IOMAP=all
 
 install() {
-  if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null || ! command -v xauth >/dev/null; then
+  if ! command -v mono >/dev/null || ! command -v Xvfb >/dev/null; then
     apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete xvfb xauth
   fi
   # Mono knows only the IANA time zone ids; the program also asks for this Windows one.
@@ -24,8 +24,15 @@ mongo() {
   fi
 }
 
-gui() {
-  if [ -n "$DISPLAY" ]; then "$@"; else xvfb-run -a "$@"; fi
+# Starts Xvfb on a free display when there is none.
+display() {
+  [ -n "$DISPLAY" ] && return
+  local n=90
+  while [ -e "/tmp/.X$n-lock" ]; do n=$((n + 1)); done
+  Xvfb ":$n" -screen 0 1280x1024x24 -nolisten tcp > /dev/null 2>&1 &
+  trap "kill $!" EXIT
+  export DISPLAY=":$n"
+  for _ in $(seq 50); do [ -e "/tmp/.X11-unix/X$n" ] && return; sleep 0.2; done
 }
 
 case "$1" in
@@ -34,7 +41,8 @@ case "$1" in
     dotnet build tests/SmartReports.Tests -v q -nologo
     runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
     out="$(mktemp)"
-    (cd tests/SmartReports.Tests/bin/Debug/net48 && xvfb-run -a mono "$runner" SmartReports.Tests.dll -noshadow) 2>&1 | tee "$out" || true
+    display
+    (cd tests/SmartReports.Tests/bin/Debug/net48 && mono "$runner" SmartReports.Tests.dll -noshadow) 2>&1 | tee "$out" || true
     total=$(grep -oP 'Total: \K[0-9]+' "$out" | tail -1)
     failed=$(( $(grep -oP 'Errors: \K[0-9]+' "$out" | tail -1) + $(grep -oP 'Failed: \K[0-9]+' "$out" | tail -1) ))
     skipped=$(grep -oP 'Skipped: \K[0-9]+' "$out" | tail -1)
@@ -44,7 +52,8 @@ case "$1" in
   start)
     install; mongo
     dotnet build src -v q -nologo
-    gui mono src/bin/Debug/net48/SmartReports.exe
+    display
+    mono src/bin/Debug/net48/SmartReports.exe
     ;;
   logserver)
     shift

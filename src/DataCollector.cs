@@ -365,7 +365,8 @@ namespace SmartReports
                         // A header row starts a new file record. Later rows rely on this, because
                         // they increment _currentFile's counters.
                         _currentFile = new LogFileRecord(elements, sourceFile, MachineTimeZone);
-                        _dataStore.ProcessedLogfiles.AddAsync<LogFileRecord>(_currentFile);
+                        // Waited for, so the updates by Id that follow find the record.
+                        _dataStore.ProcessedLogfiles.AddAsync<LogFileRecord>(_currentFile).Wait();
                         _dataStore.Log.Debug($"New Header ={row}, {sourceFile}, unprocessed sheets {_sheetDictionary.Count()}");
                     }
                     else
