@@ -257,15 +257,18 @@ namespace SmartReports
     private async Task AnalyseJobsForPeriodAsync(IQueryable allRecords, DateTime start)
     {
       DateTime analysisStart;
-      // The newest job by Id is resumed, and only deliveries at or after its Finish are counted. A
-      // delivery stamped exactly at Finish can be counted again.
+      // The newest job by Id is resumed, and only deliveries after its Finish are counted, as the
+      // one at its Finish already is.
       var currentJob = _dataStore.JobSummary.All<JobSummary>().OrderByDescending(doc => doc.Id).FirstOrDefault();
       if (currentJob == null)
         analysisStart = start;
       else
         analysisStart = currentJob.Finish;
       // find all the deliveries in time order with data from "Analysis Start"
-      var DeliveryRecords = allRecords.OfType<DeliveryRecord>().Where(doc => doc.Time >= analysisStart && doc.Sheets != 0 && ((doc.Status & 3327) != 0)).ToList();
+      var Deliveries = allRecords.OfType<DeliveryRecord>().Where(doc => doc.Time >= analysisStart && doc.Sheets != 0 && ((doc.Status & 3327) != 0));
+      if (currentJob != null)
+        Deliveries = Deliveries.Where(doc => doc.Time > analysisStart);
+      var DeliveryRecords = Deliveries.ToList();
       if (DeliveryRecords.Count > 0)
       {
         foreach (var delivery in DeliveryRecords)
@@ -390,9 +393,8 @@ namespace SmartReports
         if (latest == null && Run.Run == 1)
         {
           latest = new RunSummary() { Start = Run.Time, Finish = null, Duration = null, Error = -1 };
-          // The insert is not awaited, so latest.Id may not be set yet when the run is later
-          // replaced.
-          _dataStore.RunSummaries.AddAsync(latest);
+          // The insert is waited for, so latest.Id is set when the run is later replaced.
+          Task.WaitAll(new Task[] { _dataStore.RunSummaries.AddAsync(latest) });
           Console.WriteLine($"Run starting at {latest.Start}");
         }
         else if (latest != null && Run.Run == 0)

@@ -45,8 +45,31 @@ namespace SmartReports
             this.onlineLabel = new System.Windows.Forms.Label();
             this.currentLogfileLabel = new System.Windows.Forms.Label();
             this.lastDataLabel = new System.Windows.Forms.Label();
+            this.fromLabel = new System.Windows.Forms.Label();
+            this.fromPicker = new System.Windows.Forms.DateTimePicker();
+            this.toLabel = new System.Windows.Forms.Label();
+            this.toPicker = new System.Windows.Forms.DateTimePicker();
+            this.rangeButton = new System.Windows.Forms.Button();
+            this.liveButton = new System.Windows.Forms.Button();
+            this.reportTabs = new System.Windows.Forms.TabControl();
+            this.outputPage = new System.Windows.Forms.TabPage();
+            this.jobsPage = new System.Windows.Forms.TabPage();
+            this.errorsPage = new System.Windows.Forms.TabPage();
+            this.runTimesPage = new System.Windows.Forms.TabPage();
+            this.reprintsPage = new System.Windows.Forms.TabPage();
+            this.outputGrid = new System.Windows.Forms.DataGridView();
+            this.jobsGrid = new System.Windows.Forms.DataGridView();
+            this.errorsGrid = new System.Windows.Forms.DataGridView();
+            this.runTimesGrid = new System.Windows.Forms.DataGridView();
+            this.reprintsGrid = new System.Windows.Forms.DataGridView();
             this.refreshTimer = new System.Windows.Forms.Timer(this.components);
             this.machinePanel.SuspendLayout();
+            this.reportTabs.SuspendLayout();
+            this.outputPage.SuspendLayout();
+            this.jobsPage.SuspendLayout();
+            this.errorsPage.SuspendLayout();
+            this.runTimesPage.SuspendLayout();
+            this.reprintsPage.SuspendLayout();
             this.SuspendLayout();
             // 
             // machineList
@@ -73,8 +96,14 @@ namespace SmartReports
             this.machinePanel.Controls.Add(this.onlineLabel);
             this.machinePanel.Controls.Add(this.currentLogfileLabel);
             this.machinePanel.Controls.Add(this.lastDataLabel);
+            this.machinePanel.Controls.Add(this.fromLabel);
+            this.machinePanel.Controls.Add(this.fromPicker);
+            this.machinePanel.Controls.Add(this.toLabel);
+            this.machinePanel.Controls.Add(this.toPicker);
+            this.machinePanel.Controls.Add(this.rangeButton);
+            this.machinePanel.Controls.Add(this.liveButton);
             this.machinePanel.Dock = System.Windows.Forms.DockStyle.Top;
-            this.machinePanel.Size = new System.Drawing.Size(940, 64);
+            this.machinePanel.Size = new System.Drawing.Size(940, 94);
             this.machinePanel.Name = "machinePanel";
             // 
             // identityLabel
@@ -171,6 +200,130 @@ namespace SmartReports
             this.lastDataLabel.Location = new System.Drawing.Point(420, 40);
             this.lastDataLabel.Name = "lastDataLabel";
             // 
+            // fromLabel
+            // 
+            this.fromLabel.AutoSize = true;
+            this.fromLabel.Location = new System.Drawing.Point(8, 70);
+            this.fromLabel.Text = "From";
+            this.fromLabel.Name = "fromLabel";
+            // 
+            // fromPicker
+            // 
+            this.fromPicker.Format = System.Windows.Forms.DateTimePickerFormat.Short;
+            this.fromPicker.Location = new System.Drawing.Point(60, 66);
+            this.fromPicker.Size = new System.Drawing.Size(110, 20);
+            this.fromPicker.Name = "fromPicker";
+            // 
+            // toLabel
+            // 
+            this.toLabel.AutoSize = true;
+            this.toLabel.Location = new System.Drawing.Point(180, 70);
+            this.toLabel.Text = "To";
+            this.toLabel.Name = "toLabel";
+            // 
+            // toPicker
+            // 
+            this.toPicker.Format = System.Windows.Forms.DateTimePickerFormat.Short;
+            this.toPicker.Location = new System.Drawing.Point(205, 66);
+            this.toPicker.Size = new System.Drawing.Size(110, 20);
+            this.toPicker.Name = "toPicker";
+            // 
+            // rangeButton
+            // 
+            this.rangeButton.Click += new System.EventHandler(this.rangeButton_Click);
+            this.rangeButton.Location = new System.Drawing.Point(320, 64);
+            this.rangeButton.Size = new System.Drawing.Size(75, 24);
+            this.rangeButton.Text = "Show range";
+            this.rangeButton.Name = "rangeButton";
+            // 
+            // liveButton
+            // 
+            this.liveButton.Click += new System.EventHandler(this.liveButton_Click);
+            this.liveButton.Location = new System.Drawing.Point(400, 64);
+            this.liveButton.Size = new System.Drawing.Size(75, 24);
+            this.liveButton.Text = "Live";
+            this.liveButton.Name = "liveButton";
+            // 
+            // reportTabs
+            // 
+            this.reportTabs.Controls.Add(this.outputPage);
+            this.reportTabs.Controls.Add(this.jobsPage);
+            this.reportTabs.Controls.Add(this.errorsPage);
+            this.reportTabs.Controls.Add(this.runTimesPage);
+            this.reportTabs.Controls.Add(this.reprintsPage);
+            this.reportTabs.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.reportTabs.Name = "reportTabs";
+            // 
+            // outputPage
+            // 
+            this.outputPage.Controls.Add(this.outputGrid);
+            this.outputPage.Text = "Output";
+            this.outputPage.Name = "outputPage";
+            // 
+            // jobsPage
+            // 
+            this.jobsPage.Controls.Add(this.jobsGrid);
+            this.jobsPage.Text = "Jobs";
+            this.jobsPage.Name = "jobsPage";
+            // 
+            // errorsPage
+            // 
+            this.errorsPage.Controls.Add(this.errorsGrid);
+            this.errorsPage.Text = "Errors";
+            this.errorsPage.Name = "errorsPage";
+            // 
+            // runTimesPage
+            // 
+            this.runTimesPage.Controls.Add(this.runTimesGrid);
+            this.runTimesPage.Text = "Run Times";
+            this.runTimesPage.Name = "runTimesPage";
+            // 
+            // reprintsPage
+            // 
+            this.reprintsPage.Controls.Add(this.reprintsGrid);
+            this.reprintsPage.Text = "Reprints";
+            this.reprintsPage.Name = "reprintsPage";
+            // 
+            // outputGrid
+            // 
+            this.outputGrid.DataBindingComplete += new System.Windows.Forms.DataGridViewBindingCompleteEventHandler(this.reportGrid_DataBindingComplete);
+            this.outputGrid.AllowUserToAddRows = false;
+            this.outputGrid.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.outputGrid.ReadOnly = true;
+            this.outputGrid.Name = "outputGrid";
+            // 
+            // jobsGrid
+            // 
+            this.jobsGrid.DataBindingComplete += new System.Windows.Forms.DataGridViewBindingCompleteEventHandler(this.reportGrid_DataBindingComplete);
+            this.jobsGrid.AllowUserToAddRows = false;
+            this.jobsGrid.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.jobsGrid.ReadOnly = true;
+            this.jobsGrid.Name = "jobsGrid";
+            // 
+            // errorsGrid
+            // 
+            this.errorsGrid.DataBindingComplete += new System.Windows.Forms.DataGridViewBindingCompleteEventHandler(this.reportGrid_DataBindingComplete);
+            this.errorsGrid.AllowUserToAddRows = false;
+            this.errorsGrid.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.errorsGrid.ReadOnly = true;
+            this.errorsGrid.Name = "errorsGrid";
+            // 
+            // runTimesGrid
+            // 
+            this.runTimesGrid.DataBindingComplete += new System.Windows.Forms.DataGridViewBindingCompleteEventHandler(this.reportGrid_DataBindingComplete);
+            this.runTimesGrid.AllowUserToAddRows = false;
+            this.runTimesGrid.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.runTimesGrid.ReadOnly = true;
+            this.runTimesGrid.Name = "runTimesGrid";
+            // 
+            // reprintsGrid
+            // 
+            this.reprintsGrid.DataBindingComplete += new System.Windows.Forms.DataGridViewBindingCompleteEventHandler(this.reportGrid_DataBindingComplete);
+            this.reprintsGrid.AllowUserToAddRows = false;
+            this.reprintsGrid.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.reprintsGrid.ReadOnly = true;
+            this.reprintsGrid.Name = "reprintsGrid";
+            // 
             // refreshTimer
             // 
             this.refreshTimer.Tick += new System.EventHandler(this.refreshTimer_Tick);
@@ -180,11 +333,18 @@ namespace SmartReports
             // Form1
             // 
             this.ClientSize = new System.Drawing.Size(1100, 700);
+            this.Controls.Add(this.reportTabs);
             this.Controls.Add(this.machinePanel);
             this.Controls.Add(this.machineList);
             this.Name = "Form1";
             this.Text = "SmartReports";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
+            this.reprintsPage.ResumeLayout(false);
+            this.runTimesPage.ResumeLayout(false);
+            this.errorsPage.ResumeLayout(false);
+            this.jobsPage.ResumeLayout(false);
+            this.outputPage.ResumeLayout(false);
+            this.reportTabs.ResumeLayout(false);
             this.machinePanel.ResumeLayout(false);
             this.machinePanel.PerformLayout();
             this.ResumeLayout(false);
@@ -208,6 +368,23 @@ namespace SmartReports
         internal System.Windows.Forms.Label onlineLabel;
         internal System.Windows.Forms.Label currentLogfileLabel;
         internal System.Windows.Forms.Label lastDataLabel;
+        internal System.Windows.Forms.Label fromLabel;
+        internal System.Windows.Forms.DateTimePicker fromPicker;
+        internal System.Windows.Forms.Label toLabel;
+        internal System.Windows.Forms.DateTimePicker toPicker;
+        internal System.Windows.Forms.Button rangeButton;
+        internal System.Windows.Forms.Button liveButton;
+        internal System.Windows.Forms.TabControl reportTabs;
+        internal System.Windows.Forms.TabPage outputPage;
+        internal System.Windows.Forms.TabPage jobsPage;
+        internal System.Windows.Forms.TabPage errorsPage;
+        internal System.Windows.Forms.TabPage runTimesPage;
+        internal System.Windows.Forms.TabPage reprintsPage;
+        internal System.Windows.Forms.DataGridView outputGrid;
+        internal System.Windows.Forms.DataGridView jobsGrid;
+        internal System.Windows.Forms.DataGridView errorsGrid;
+        internal System.Windows.Forms.DataGridView runTimesGrid;
+        internal System.Windows.Forms.DataGridView reprintsGrid;
         internal System.Windows.Forms.Timer refreshTimer;
     }
 }

@@ -3,6 +3,7 @@ using MongoDB.Driver;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -10,13 +11,14 @@ namespace SmartReports
 {
     /// <summary>
     /// Main window: the machines found in MongoDB, one Smartbinder each, and the selected
-    /// machine's connection.
+    /// machine's connection and reports.
     /// </summary>
     public partial class Form1 : Form
     {
         private readonly Logger _log = new Logger();
         private readonly IMongoClient _client;
         private readonly List<Smartbinder> _binders = new List<Smartbinder>();
+        private readonly Dictionary<Smartbinder, ISmartReport[]> _reports = new Dictionary<Smartbinder, ISmartReport[]>();
 
         public Form1()
         {
@@ -80,6 +82,67 @@ namespace SmartReports
         {
             nameBox.Text = Selected?.DisplayName;
             RefreshMachine();
+            ShowTables(report => report.GetTable);
+        }
+
+        private void rangeButton_Click(object sender, EventArgs e)
+        {
+            var fromUtc = fromPicker.Value.Date.ToUniversalTime();
+            var toUtc = toPicker.Value.Date.AddDays(1).ToUniversalTime();
+            ShowTables(report => report.GetData(fromUtc, toUtc));
+        }
+
+        private void liveButton_Click(object sender, EventArgs e)
+        {
+            ShowTables(report => report.GetTable);
+        }
+
+        /// <summary>
+        /// One instance of each report per machine, in the order of the tabs.
+        /// </summary>
+        private ISmartReport[] ReportsOf(Smartbinder binder)
+        {
+            if (!_reports.TryGetValue(binder, out var reports))
+            {
+                var store = binder.DataStore;
+                reports = new ISmartReport[] { new OutputReport(store), new JobReport(store), new ErrorReport(store), new RunReport(store), new ReprintReport(store) };
+                _reports[binder] = reports;
+            }
+            return reports;
+        }
+
+        /// <summary>
+        /// Shows a table of each of the selected machine's reports.
+        /// </summary>
+        private void ShowTables(Func<ISmartReport, DataTable> table)
+        {
+            var binder = Selected;
+            if (binder == null)
+            {
+                return;
+            }
+            var grids = new[] { outputGrid, jobsGrid, errorsGrid, runTimesGrid, reprintsGrid };
+            var reports = ReportsOf(binder);
+            for (int i = 0; i < reports.Length; i++)
+            {
+                grids[i].Tag = reports[i];
+                grids[i].DataSource = table(reports[i]);
+            }
+        }
+
+        /// <summary>
+        /// Gives the columns, each time they are made, the format and sizing that the report
+        /// defines.
+        /// </summary>
+        private void reportGrid_DataBindingComplete(object sender, DataGridViewBindingCompleteEventArgs e)
+        {
+            var grid = (DataGridView)sender;
+            foreach (var definition in ((ISmartReport)grid.Tag).ColumnDefinitions)
+            {
+                var column = grid.Columns[definition.DisplayName];
+                column.DefaultCellStyle.Format = definition.FormatDefinition;
+                column.AutoSizeMode = definition.ColumnAutoSizeMode;
+            }
         }
 
         private void refreshTimer_Tick(object sender, EventArgs e)
@@ -95,6 +158,10 @@ namespace SmartReports
                 onlineLabel.Text = binder.Online ? "Online" : "Offline";
                 currentLogfileLabel.Text = "Log file: " + binder.CurrentLogfile;
                 lastDataLabel.Text = "Last data: " + binder.TimeofLastData;
+                foreach (var report in ReportsOf(binder))
+                {
+                    report.UpdateTable();
+                }
             }
         }
 

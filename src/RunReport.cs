@@ -68,9 +68,8 @@ namespace SmartReports {
         }
 
         private void FillTable(DataTable table, TimeZoneInfo tzi, DateTime startDateUtc, IEnumerable<OutputSummary> summariesByHour) {
-            // Records are grouped by converting the UTC midnight of each hour into local time, so
-            // the key is that converted instant rather than the local calendar day of the hour.
-            var grouped_summaries = summariesByHour.GroupBy(doc => TimeZoneInfo.ConvertTimeFromUtc(doc.HourFrom.Date, tzi));
+            // Records are grouped by the local calendar day of each hour.
+            var grouped_summaries = summariesByHour.GroupBy(doc => TimeZoneInfo.ConvertTimeFromUtc(doc.HourFrom, tzi).Date);
 
             int counter = 0;
 
