@@ -57,6 +57,7 @@ case "$1" in
     ;;
   logserver)
     shift
+    install
     dotnet build stubs/LogServer -v q -nologo
     mono stubs/LogServer/bin/Debug/net48/LogServer.exe "$@"
     ;;

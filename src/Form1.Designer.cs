@@ -57,11 +57,31 @@ namespace SmartReports
             this.errorsPage = new System.Windows.Forms.TabPage();
             this.runTimesPage = new System.Windows.Forms.TabPage();
             this.reprintsPage = new System.Windows.Forms.TabPage();
+            this.settingsPage = new System.Windows.Forms.TabPage();
+            this.schedulePage = new System.Windows.Forms.TabPage();
             this.outputGrid = new System.Windows.Forms.DataGridView();
             this.jobsGrid = new System.Windows.Forms.DataGridView();
             this.errorsGrid = new System.Windows.Forms.DataGridView();
             this.runTimesGrid = new System.Windows.Forms.DataGridView();
             this.reprintsGrid = new System.Windows.Forms.DataGridView();
+            this.jobReportsCheck = new System.Windows.Forms.CheckBox();
+            this.jobLocationLabel = new System.Windows.Forms.Label();
+            this.jobLocationBox = new System.Windows.Forms.TextBox();
+            this.timedLocationLabel = new System.Windows.Forms.Label();
+            this.timedLocationBox = new System.Windows.Forms.TextBox();
+            this.saveSettingsButton = new System.Windows.Forms.Button();
+            this.scheduleList = new System.Windows.Forms.ListBox();
+            this.reportNameLabel = new System.Windows.Forms.Label();
+            this.reportNameBox = new System.Windows.Forms.TextBox();
+            this.reportTimeLabel = new System.Windows.Forms.Label();
+            this.reportTimePicker = new System.Windows.Forms.DateTimePicker();
+            this.hoursLabel = new System.Windows.Forms.Label();
+            this.hoursUpDown = new System.Windows.Forms.NumericUpDown();
+            this.daysList = new System.Windows.Forms.CheckedListBox();
+            this.reportEnabledCheck = new System.Windows.Forms.CheckBox();
+            this.addReportButton = new System.Windows.Forms.Button();
+            this.changeReportButton = new System.Windows.Forms.Button();
+            this.deleteReportButton = new System.Windows.Forms.Button();
             this.refreshTimer = new System.Windows.Forms.Timer(this.components);
             this.machinePanel.SuspendLayout();
             this.reportTabs.SuspendLayout();
@@ -70,6 +90,8 @@ namespace SmartReports
             this.errorsPage.SuspendLayout();
             this.runTimesPage.SuspendLayout();
             this.reprintsPage.SuspendLayout();
+            this.settingsPage.SuspendLayout();
+            this.schedulePage.SuspendLayout();
             this.SuspendLayout();
             // 
             // machineList
@@ -251,6 +273,8 @@ namespace SmartReports
             this.reportTabs.Controls.Add(this.errorsPage);
             this.reportTabs.Controls.Add(this.runTimesPage);
             this.reportTabs.Controls.Add(this.reprintsPage);
+            this.reportTabs.Controls.Add(this.settingsPage);
+            this.reportTabs.Controls.Add(this.schedulePage);
             this.reportTabs.Dock = System.Windows.Forms.DockStyle.Fill;
             this.reportTabs.Name = "reportTabs";
             // 
@@ -283,6 +307,34 @@ namespace SmartReports
             this.reprintsPage.Controls.Add(this.reprintsGrid);
             this.reprintsPage.Text = "Reprints";
             this.reprintsPage.Name = "reprintsPage";
+            // 
+            // settingsPage
+            // 
+            this.settingsPage.Controls.Add(this.jobReportsCheck);
+            this.settingsPage.Controls.Add(this.jobLocationLabel);
+            this.settingsPage.Controls.Add(this.jobLocationBox);
+            this.settingsPage.Controls.Add(this.timedLocationLabel);
+            this.settingsPage.Controls.Add(this.timedLocationBox);
+            this.settingsPage.Controls.Add(this.saveSettingsButton);
+            this.settingsPage.Text = "Report settings";
+            this.settingsPage.Name = "settingsPage";
+            // 
+            // schedulePage
+            // 
+            this.schedulePage.Controls.Add(this.scheduleList);
+            this.schedulePage.Controls.Add(this.reportNameLabel);
+            this.schedulePage.Controls.Add(this.reportNameBox);
+            this.schedulePage.Controls.Add(this.reportTimeLabel);
+            this.schedulePage.Controls.Add(this.reportTimePicker);
+            this.schedulePage.Controls.Add(this.hoursLabel);
+            this.schedulePage.Controls.Add(this.hoursUpDown);
+            this.schedulePage.Controls.Add(this.daysList);
+            this.schedulePage.Controls.Add(this.reportEnabledCheck);
+            this.schedulePage.Controls.Add(this.addReportButton);
+            this.schedulePage.Controls.Add(this.changeReportButton);
+            this.schedulePage.Controls.Add(this.deleteReportButton);
+            this.schedulePage.Text = "Scheduled reports";
+            this.schedulePage.Name = "schedulePage";
             // 
             // outputGrid
             // 
@@ -324,6 +376,139 @@ namespace SmartReports
             this.reprintsGrid.ReadOnly = true;
             this.reprintsGrid.Name = "reprintsGrid";
             // 
+            // jobReportsCheck
+            // 
+            this.jobReportsCheck.AutoSize = true;
+            this.jobReportsCheck.Location = new System.Drawing.Point(8, 10);
+            this.jobReportsCheck.Text = "Job reports";
+            this.jobReportsCheck.Name = "jobReportsCheck";
+            // 
+            // jobLocationLabel
+            // 
+            this.jobLocationLabel.AutoSize = true;
+            this.jobLocationLabel.Location = new System.Drawing.Point(8, 40);
+            this.jobLocationLabel.Text = "Job reports folder";
+            this.jobLocationLabel.Name = "jobLocationLabel";
+            // 
+            // jobLocationBox
+            // 
+            this.jobLocationBox.Location = new System.Drawing.Point(140, 36);
+            this.jobLocationBox.Size = new System.Drawing.Size(400, 20);
+            this.jobLocationBox.Name = "jobLocationBox";
+            // 
+            // timedLocationLabel
+            // 
+            this.timedLocationLabel.AutoSize = true;
+            this.timedLocationLabel.Location = new System.Drawing.Point(8, 70);
+            this.timedLocationLabel.Text = "Timed reports folder";
+            this.timedLocationLabel.Name = "timedLocationLabel";
+            // 
+            // timedLocationBox
+            // 
+            this.timedLocationBox.Location = new System.Drawing.Point(140, 66);
+            this.timedLocationBox.Size = new System.Drawing.Size(400, 20);
+            this.timedLocationBox.Name = "timedLocationBox";
+            // 
+            // saveSettingsButton
+            // 
+            this.saveSettingsButton.Click += new System.EventHandler(this.saveSettingsButton_Click);
+            this.saveSettingsButton.Location = new System.Drawing.Point(140, 96);
+            this.saveSettingsButton.Size = new System.Drawing.Size(75, 24);
+            this.saveSettingsButton.Text = "Save";
+            this.saveSettingsButton.Name = "saveSettingsButton";
+            // 
+            // scheduleList
+            // 
+            this.scheduleList.SelectedIndexChanged += new System.EventHandler(this.scheduleList_SelectedIndexChanged);
+            this.scheduleList.Location = new System.Drawing.Point(8, 8);
+            this.scheduleList.Size = new System.Drawing.Size(180, 200);
+            this.scheduleList.Name = "scheduleList";
+            // 
+            // reportNameLabel
+            // 
+            this.reportNameLabel.AutoSize = true;
+            this.reportNameLabel.Location = new System.Drawing.Point(200, 12);
+            this.reportNameLabel.Text = "Name";
+            this.reportNameLabel.Name = "reportNameLabel";
+            // 
+            // reportNameBox
+            // 
+            this.reportNameBox.Location = new System.Drawing.Point(280, 8);
+            this.reportNameBox.Size = new System.Drawing.Size(150, 20);
+            this.reportNameBox.Name = "reportNameBox";
+            // 
+            // reportTimeLabel
+            // 
+            this.reportTimeLabel.AutoSize = true;
+            this.reportTimeLabel.Location = new System.Drawing.Point(200, 42);
+            this.reportTimeLabel.Text = "End time";
+            this.reportTimeLabel.Name = "reportTimeLabel";
+            // 
+            // reportTimePicker
+            // 
+            this.reportTimePicker.CustomFormat = "HH:mm";
+            this.reportTimePicker.Format = System.Windows.Forms.DateTimePickerFormat.Custom;
+            this.reportTimePicker.Location = new System.Drawing.Point(280, 38);
+            this.reportTimePicker.ShowUpDown = true;
+            this.reportTimePicker.Size = new System.Drawing.Size(80, 20);
+            this.reportTimePicker.Name = "reportTimePicker";
+            // 
+            // hoursLabel
+            // 
+            this.hoursLabel.AutoSize = true;
+            this.hoursLabel.Location = new System.Drawing.Point(200, 72);
+            this.hoursLabel.Text = "Hours";
+            this.hoursLabel.Name = "hoursLabel";
+            // 
+            // hoursUpDown
+            // 
+            this.hoursUpDown.Location = new System.Drawing.Point(280, 68);
+            this.hoursUpDown.Maximum = new decimal(new int[] { 168, 0, 0, 0 });
+            this.hoursUpDown.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
+            this.hoursUpDown.Size = new System.Drawing.Size(80, 20);
+            this.hoursUpDown.Value = new decimal(new int[] { 8, 0, 0, 0 });
+            this.hoursUpDown.Name = "hoursUpDown";
+            // 
+            // daysList
+            // 
+            this.daysList.CheckOnClick = true;
+            this.daysList.Items.AddRange(new object[] { "Sunday", "Monday", "Tuesday", "Wednesday", "Thursday", "Friday", "Saturday" });
+            this.daysList.Location = new System.Drawing.Point(440, 8);
+            this.daysList.Size = new System.Drawing.Size(120, 120);
+            this.daysList.Name = "daysList";
+            // 
+            // reportEnabledCheck
+            // 
+            this.reportEnabledCheck.AutoSize = true;
+            this.reportEnabledCheck.Checked = true;
+            this.reportEnabledCheck.Location = new System.Drawing.Point(280, 100);
+            this.reportEnabledCheck.Text = "Enabled";
+            this.reportEnabledCheck.Name = "reportEnabledCheck";
+            // 
+            // addReportButton
+            // 
+            this.addReportButton.Click += new System.EventHandler(this.addReportButton_Click);
+            this.addReportButton.Location = new System.Drawing.Point(200, 140);
+            this.addReportButton.Size = new System.Drawing.Size(75, 24);
+            this.addReportButton.Text = "Add";
+            this.addReportButton.Name = "addReportButton";
+            // 
+            // changeReportButton
+            // 
+            this.changeReportButton.Click += new System.EventHandler(this.changeReportButton_Click);
+            this.changeReportButton.Location = new System.Drawing.Point(280, 140);
+            this.changeReportButton.Size = new System.Drawing.Size(75, 24);
+            this.changeReportButton.Text = "Change";
+            this.changeReportButton.Name = "changeReportButton";
+            // 
+            // deleteReportButton
+            // 
+            this.deleteReportButton.Click += new System.EventHandler(this.deleteReportButton_Click);
+            this.deleteReportButton.Location = new System.Drawing.Point(360, 140);
+            this.deleteReportButton.Size = new System.Drawing.Size(75, 24);
+            this.deleteReportButton.Text = "Delete";
+            this.deleteReportButton.Name = "deleteReportButton";
+            // 
             // refreshTimer
             // 
             this.refreshTimer.Tick += new System.EventHandler(this.refreshTimer_Tick);
@@ -339,6 +524,10 @@ namespace SmartReports
             this.Name = "Form1";
             this.Text = "SmartReports";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
+            this.schedulePage.ResumeLayout(false);
+            this.schedulePage.PerformLayout();
+            this.settingsPage.ResumeLayout(false);
+            this.settingsPage.PerformLayout();
             this.reprintsPage.ResumeLayout(false);
             this.runTimesPage.ResumeLayout(false);
             this.errorsPage.ResumeLayout(false);
@@ -380,11 +569,31 @@ namespace SmartReports
         internal System.Windows.Forms.TabPage errorsPage;
         internal System.Windows.Forms.TabPage runTimesPage;
         internal System.Windows.Forms.TabPage reprintsPage;
+        internal System.Windows.Forms.TabPage settingsPage;
+        internal System.Windows.Forms.TabPage schedulePage;
         internal System.Windows.Forms.DataGridView outputGrid;
         internal System.Windows.Forms.DataGridView jobsGrid;
         internal System.Windows.Forms.DataGridView errorsGrid;
         internal System.Windows.Forms.DataGridView runTimesGrid;
         internal System.Windows.Forms.DataGridView reprintsGrid;
+        internal System.Windows.Forms.CheckBox jobReportsCheck;
+        internal System.Windows.Forms.Label jobLocationLabel;
+        internal System.Windows.Forms.TextBox jobLocationBox;
+        internal System.Windows.Forms.Label timedLocationLabel;
+        internal System.Windows.Forms.TextBox timedLocationBox;
+        internal System.Windows.Forms.Button saveSettingsButton;
+        internal System.Windows.Forms.ListBox scheduleList;
+        internal System.Windows.Forms.Label reportNameLabel;
+        internal System.Windows.Forms.TextBox reportNameBox;
+        internal System.Windows.Forms.Label reportTimeLabel;
+        internal System.Windows.Forms.DateTimePicker reportTimePicker;
+        internal System.Windows.Forms.Label hoursLabel;
+        internal System.Windows.Forms.NumericUpDown hoursUpDown;
+        internal System.Windows.Forms.CheckedListBox daysList;
+        internal System.Windows.Forms.CheckBox reportEnabledCheck;
+        internal System.Windows.Forms.Button addReportButton;
+        internal System.Windows.Forms.Button changeReportButton;
+        internal System.Windows.Forms.Button deleteReportButton;
         internal System.Windows.Forms.Timer refreshTimer;
     }
 }

@@ -1,5 +1,7 @@
 using IBIS.Logging;
+using Microsoft.Win32.TaskScheduler;
 using MongoDB.Driver;
+using SmartReports.Reports;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -11,7 +13,7 @@ namespace SmartReports
 {
     /// <summary>
     /// Main window: the machines found in MongoDB, one Smartbinder each, and the selected
-    /// machine's connection and reports.
+    /// machine's connection, reports, report settings and scheduled reports.
     /// </summary>
     public partial class Form1 : Form
     {
@@ -83,6 +85,110 @@ namespace SmartReports
             nameBox.Text = Selected?.DisplayName;
             RefreshMachine();
             ShowTables(report => report.GetTable);
+            var binder = Selected;
+            if (binder != null)
+            {
+                jobReportsCheck.Checked = binder.ReportSettings.JobReportsEnabled;
+                jobLocationBox.Text = binder.ReportSettings.JobReportsLocation;
+                timedLocationBox.Text = binder.ReportSettings.TimedReportsLocation;
+                ShowScheduledReports();
+            }
+        }
+
+        private void saveSettingsButton_Click(object sender, EventArgs e)
+        {
+            Selected?.UpdateReportSettings(jobLocationBox.Text, jobReportsCheck.Checked, timedLocationBox.Text);
+        }
+
+        private void ShowScheduledReports()
+        {
+            scheduleList.Items.Clear();
+            foreach (var report in ReportScheduler.GetCurrentReports(Selected.SerialNumber))
+            {
+                scheduleList.Items.Add(report);
+            }
+        }
+
+        private void scheduleList_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (scheduleList.SelectedItem is Report report)
+            {
+                reportNameBox.Text = report.Name;
+                reportTimePicker.Value = DateTime.Today + report.Time;
+                hoursUpDown.Value = report.Hours;
+                for (int day = 0; day < daysList.Items.Count; day++)
+                {
+                    daysList.SetItemChecked(day, report.Days.HasFlag((DaysOfTheWeek)(1 << day)));
+                }
+                reportEnabledCheck.Checked = report.Enabled;
+            }
+        }
+
+        /// <summary>
+        /// The report in the fields; the days are listed from Sunday, the lowest flag.
+        /// </summary>
+        private Report ReportInFields() => new Report
+        {
+            Name = reportNameBox.Text,
+            Enabled = reportEnabledCheck.Checked,
+            Time = new TimeSpan(reportTimePicker.Value.Hour, reportTimePicker.Value.Minute, 0),
+            Days = (DaysOfTheWeek)daysList.CheckedIndices.Cast<int>().Sum(day => 1 << day),
+            Hours = (int)hoursUpDown.Value,
+        };
+
+        private void addReportButton_Click(object sender, EventArgs e)
+        {
+            var report = ReportInFields();
+            ReportScheduler.AddReport(report, Selected.SerialNumber);
+            if (!report.Enabled)
+            {
+                ReportScheduler.SetEnabled(report, Selected.SerialNumber);
+            }
+            ShowScheduledReports();
+        }
+
+        private void changeReportButton_Click(object sender, EventArgs e)
+        {
+            var report = ReportInFields();
+            ReportScheduler.UpdateTrigger(report, Selected.SerialNumber);
+            ReportScheduler.SetEnabled(report, Selected.SerialNumber);
+            ShowScheduledReports();
+        }
+
+        private void deleteReportButton_Click(object sender, EventArgs e)
+        {
+            ReportScheduler.DeleteReport(ReportInFields(), Selected.SerialNumber);
+            ShowScheduledReports();
+        }
+
+        /// <summary>
+        /// Messages from a second start of the program (see Program.Main).
+        /// </summary>
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg == NativeMethods.WM_SHOWME)
+            {
+                Show();
+                WindowState = FormWindowState.Normal;
+                BringToFront();
+            }
+            else if (m.Msg == NativeMethods.WM_CREATEREPORT)
+            {
+                // WParam holds the end time's ticks, LParam the machine number in its high 32 bits
+                // and the hours in its low 32 bits.
+                var time = new TimeSpan(m.WParam.ToInt64());
+                var machineAndHours = m.LParam.ToInt64();
+                var serial = "SB" + (machineAndHours >> 32).ToString("000");
+                var binder = _binders.FirstOrDefault(b => b.SerialNumber == serial);
+                if (binder != null)
+                {
+                    ReportRunner.TimeReportRunner(binder, time, (int)(machineAndHours & 0xFFFFFFFF));
+                }
+            }
+            else
+            {
+                base.WndProc(ref m);
+            }
         }
 
         private void rangeButton_Click(object sender, EventArgs e)

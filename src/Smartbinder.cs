@@ -238,6 +238,8 @@ namespace SmartReports
 
         public void UpdateReportSettings(string jobLocation, bool jobEnable, string timedLocation)
         {
+            // Set first, as a job task started below writes to it.
+            ReportSettings.JobReportsLocation = jobLocation;
             if (ReportSettings.JobReportsEnabled != jobEnable)
             {
                 if (jobEnable)
@@ -251,7 +253,6 @@ namespace SmartReports
             }
 
             ReportSettings.JobReportsEnabled = jobEnable;
-            ReportSettings.JobReportsLocation = jobLocation;
             ReportSettings.TimedReportsLocation = timedLocation;
 
             _dataStore.ReportSettings.FindOneAndReplaceAsync<ReportInfo>(doc => doc.Id == ReportSettings.Id, ReportSettings);

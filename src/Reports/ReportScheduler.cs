@@ -103,7 +103,8 @@ namespace SmartReports.Reports
                     {
                         Name = task.Name,
                         Enabled = task.Enabled,
-                        Time = task.Definition.Triggers[0].StartBoundary.TimeOfDay,
+                        // The trigger starts 5 minutes after the window's end.
+                        Time = (task.Definition.Triggers[0].StartBoundary - TimeSpan.FromMinutes(5)).TimeOfDay,
                         Days = timer.DaysOfWeek,
                         Hours = int.Parse(hours)
                     });
