@@ -53,9 +53,9 @@ namespace SmartReports
             {
                 binder = new Smartbinder(_client, identity, _log);
                 AddMachine(binder);
-                if (proxyBox.Text != string.Empty)
+                if (proxyBox.Text.Trim() != string.Empty)
                 {
-                    binder.ProxyAddress = proxyBox.Text;
+                    binder.ProxyAddress = proxyBox.Text.Trim();
                 }
             }
             binder.ConnectTo(addressBox.Text.Trim(), string.Empty);
@@ -82,17 +82,18 @@ namespace SmartReports
 
         private void machineList_SelectedIndexChanged(object sender, EventArgs e)
         {
-            nameBox.Text = Selected?.DisplayName;
+            var binder = Selected;
+            if (binder == null)
+            {
+                return;
+            }
+            nameBox.Text = binder.DisplayName;
             RefreshMachine();
             ShowTables(report => report.GetTable);
-            var binder = Selected;
-            if (binder != null)
-            {
-                jobReportsCheck.Checked = binder.ReportSettings.JobReportsEnabled;
-                jobLocationBox.Text = binder.ReportSettings.JobReportsLocation;
-                timedLocationBox.Text = binder.ReportSettings.TimedReportsLocation;
-                ShowScheduledReports();
-            }
+            jobReportsCheck.Checked = binder.ReportSettings.JobReportsEnabled;
+            jobLocationBox.Text = binder.ReportSettings.JobReportsLocation;
+            timedLocationBox.Text = binder.ReportSettings.TimedReportsLocation;
+            ShowScheduledReports();
         }
 
         private void saveSettingsButton_Click(object sender, EventArgs e)
