@@ -47,6 +47,7 @@ case "$1" in
     failed=$(( $(grep -oP 'Errors: \K[0-9]+' "$out" | tail -1) + $(grep -oP 'Failed: \K[0-9]+' "$out" | tail -1) ))
     skipped=$(grep -oP 'Skipped: \K[0-9]+' "$out" | tail -1)
     echo "$(( total - failed - skipped )) passed, $failed failed"
+    rm -f "$out"
     [ "$failed" -eq 0 ] && [ "$total" -gt 0 ]
     ;;
   start)

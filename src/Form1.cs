@@ -42,17 +42,37 @@ namespace SmartReports
         }
 
         /// <summary>
-        /// An NSnnn identity is machine SBnnn reached through the proxy.
+        /// An NSnnn identity is machine SBnnn reached through the proxy. A listed machine that is
+        /// not on the proxy yet is shut down and replaced by one built from the NS identity.
         /// </summary>
         private void connectButton_Click(object sender, EventArgs e)
         {
             var identity = identityBox.Text.Trim();
+            if (identity == string.Empty)
+            {
+                return;
+            }
             var serial = identity.StartsWith("NS") ? "SB" + identity.Substring(2) : identity;
             var binder = _binders.FirstOrDefault(b => b.SerialNumber == serial);
+            var replaced = binder != null && identity != serial && !binder.Information.UseProxy ? binder : null;
+            if (replaced != null)
+            {
+                replaced.Online = false;
+                replaced.Shutdown();
+                binder = null;
+            }
             if (binder == null)
             {
                 binder = new Smartbinder(_client, identity, _log);
-                AddMachine(binder);
+                if (replaced == null)
+                {
+                    AddMachine(binder);
+                }
+                else
+                {
+                    _binders[_binders.IndexOf(replaced)] = binder;
+                    machineList.Items[machineList.Items.IndexOf(replaced)] = binder;
+                }
                 if (proxyBox.Text.Trim() != string.Empty)
                 {
                     binder.ProxyAddress = proxyBox.Text.Trim();

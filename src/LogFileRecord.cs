@@ -1,4 +1,6 @@
 using MongoDB.Bson;
+using MongoDB.Bson.Serialization;
+using MongoDB.Bson.Serialization.Serializers;
 using System;
 using System.Globalization;
 
@@ -13,6 +15,7 @@ namespace SmartReports
         private readonly string _fileName;
         private readonly string[] HeaderContents;
         private IBISLogRecord _previousRecord;
+        private DateTime _baseDate;
 
         public ObjectId Id { get; set; }
 
@@ -39,8 +42,16 @@ namespace SmartReports
         public long FileSize { get; set; }
 
 
-        public DateTime BaseDate { get; }
+        // The machine's local date: stored as that date whatever the time zone of this computer,
+        // and read back with no kind, as the conversion from the machine's time zone needs.
+        [MongoDB.Bson.Serialization.Attributes.BsonDateTimeOptions(DateOnly = true)]
+        public DateTime BaseDate
+        {
+            get { return _baseDate; }
+            private set { _baseDate = DateTime.SpecifyKind(value, DateTimeKind.Unspecified); }
+        }
 
+        [MongoDB.Bson.Serialization.Attributes.BsonSerializer(typeof(TimeZoneSerializer))]
         public TimeZoneInfo TimeZone { get; private set; }
 
         /// <summary>
@@ -141,6 +152,22 @@ namespace SmartReports
             int.TryParse(fileName.Substring(start, length), out int logFile);
 
             return logFile;
+        }
+    }
+
+    /// <summary>
+    /// Stores a time zone as { _id: its id } and reads it back as the system's zone of that id.
+    /// </summary>
+    internal class TimeZoneSerializer : SealedClassSerializerBase<TimeZoneInfo>
+    {
+        protected override void SerializeValue(BsonSerializationContext context, BsonSerializationArgs args, TimeZoneInfo value)
+        {
+            BsonDocumentSerializer.Instance.Serialize(context, new BsonDocument("_id", value.Id));
+        }
+
+        protected override TimeZoneInfo DeserializeValue(BsonDeserializationContext context, BsonDeserializationArgs args)
+        {
+            return TimeZoneInfo.FindSystemTimeZoneById(BsonDocumentSerializer.Instance.Deserialize(context)["_id"].AsString);
         }
     }
 }

@@ -176,7 +176,12 @@ namespace SmartReports
                 var oldName = Information.DisplayName;
 
                 Information.DisplayName = value;
-                _dataStore.Information.FindOneAndReplaceAsync<SmartBinderInfo>(doc => doc.Id == Information.Id, Information);
+                var info = _dataStore.Information.All<SmartBinderInfo>().FirstOrDefault();
+                if (info != null)
+                {
+                    info.DisplayName = value;
+                    _dataStore.Information.FindOneAndReplaceAsync<SmartBinderInfo>(doc => doc.Id == info.Id, info);
+                }
 
                 _dataStore.Log.Info("Name changed from '" + oldName + "' to '" + Information.DisplayName + "' for " + Information.SerialNumber);
             }

@@ -105,6 +105,14 @@ namespace Microsoft.Win32.TaskScheduler
             return folder;
         }
 
+        /// <summary>
+        /// As on Windows, a folder that still holds tasks is not deleted.
+        /// </summary>
+        public void DeleteFolder(string subFolderName)
+        {
+            System.IO.Directory.Delete(SubFolders[subFolderName].Directory);
+        }
+
         public Task RegisterTaskDefinition(string path, TaskDefinition definition)
         {
             var task = new Task(this, path, definition);

@@ -8,8 +8,10 @@ using Xunit;
 
 namespace SmartReports.Tests
 {
-    public class AnalysisTests
+    public class AnalysisTests : IDisposable
     {
+        public void Dispose() => TestDb.CleanUp();
+
         static DateTime Utc(int hour, int minute) => new DateTime(2026, 12, 1, hour, minute, 0, DateTimeKind.Utc);
 
         /// <summary>
@@ -74,8 +76,7 @@ namespace SmartReports.Tests
                 }
                 finally
                 {
-                    binder.Online = false;
-                    binder.Shutdown();
+                    TestDb.Stop(binder);
                 }
             }
         }

@@ -10,8 +10,10 @@ using Xunit;
 
 namespace SmartReports.Tests
 {
-    public class CollectionTests
+    public class CollectionTests : IDisposable
     {
+        public void Dispose() => TestDb.CleanUp();
+
         // One hour ahead of UTC in December.
         const string Zone = "Europe/Berlin";
 
@@ -84,10 +86,121 @@ namespace SmartReports.Tests
                 }
                 finally
                 {
-                    binder.Online = false;
-                    binder.Shutdown();
+                    TestDb.Stop(binder);
                 }
             }
+        }
+
+        /// <summary>
+        /// The program is closed, the machine's file grows and the program is started again: the
+        /// new Smartbinder resumes the stored file with its date and time zone.
+        /// </summary>
+        [Fact]
+        public void ResumedFileKeepsItsDateAndTimeZone()
+        {
+            var folder = TestDb.LogFolder(new[] { "7.1.2;SB;12-01-2026;08:00:00", "29400.0;F;3;4", "29700.0;D0;d1;3327;0;2;0;J1;" });
+            var serial = TestDb.NewSerial();
+            var first = new Smartbinder(TestDb.Client, serial, TestDb.Log);
+            var store = first.DataStore;
+            using (var server = new LogServer.LogServer(folder, "127.0.0.1", Zone))
+            {
+                server.Start();
+                first.ConnectTo("127.0.0.1", string.Empty);
+                TestDb.Eventually(() => store.ProcessedLogfiles.All<LogFileRecord>().SingleOrDefault()?.Lines, n => n == 3);
+                // As when the program closes, its collection ends before it starts again.
+                TestDb.Stop(first);
+            }
+
+            File.AppendAllText(Path.Combine(folder, "log1.txt"), "30000.0;D0;d2;3327;0;2;0;J1;\r\n");
+            using (var server = new LogServer.LogServer(folder, "127.0.0.1", Zone))
+            {
+                server.Start();
+                var again = new Smartbinder(TestDb.Client, serial, TestDb.Log);
+                try
+                {
+                    again.ConnectTo("127.0.0.1", string.Empty);
+                    var file = TestDb.Eventually(() => store.ProcessedLogfiles.All<LogFileRecord>().Single(), f => f.Lines == 4);
+                    Assert.Equal(Utc(7, 20, 0), file.LastRecord);
+                    Assert.Equal(Utc(7, 20, 0), store.LogRecords.All<DatabaseRecord>().OfType<DeliveryRecord>().Single(d => d.IBISId == "d2").Time);
+                    TestDb.Eventually(() => store.OutputSummary.All<OutputSummary>().SingleOrDefault(h => h.HourFrom == Utc(7, 0, 0))?.BookletsDelivered, n => n == 2);
+                }
+                finally
+                {
+                    TestDb.Stop(again);
+                }
+            }
+        }
+
+        [Fact]
+        public void RenameKeepsTheTimeZoneStoredByCollection()
+        {
+            var folder = TestDb.LogFolder(new[] { "7.1.2;SB;12-01-2026;08:00:00" });
+            using (var server = new LogServer.LogServer(folder, "127.0.0.1", Zone))
+            {
+                server.Start();
+                var binder = new Smartbinder(TestDb.Client, TestDb.NewSerial(), TestDb.Log);
+                var info = binder.DataStore.Information;
+                try
+                {
+                    binder.ConnectTo("127.0.0.1", string.Empty);
+                    TestDb.Eventually(() => info.All<SmartBinderInfo>().SingleOrDefault()?.TimeZone, z => z == Zone);
+                    binder.DisplayName = "Line 1";
+                    var stored = TestDb.Eventually(() => info.All<SmartBinderInfo>().Single(), i => i.DisplayName == "Line 1");
+                    Assert.Equal(Zone, stored.TimeZone);
+                    Assert.Equal("Line 1", binder.DisplayName);
+                }
+                finally
+                {
+                    TestDb.Stop(binder);
+                }
+            }
+        }
+
+        [Fact]
+        public void ConnectWithNoIdentityChangesNothing()
+        {
+            using (var form = new Form1())
+            {
+                form.Show();
+                var listed = form.machineList.Items.Count;
+                form.identityBox.Text = " ";
+                form.addressBox.Text = "127.0.0.1";
+                form.connectButton.PerformClick();
+                Assert.Equal(listed, form.machineList.Items.Count);
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// A listed machine that was not on the proxy is replaced by one that is.
+        /// </summary>
+        [Fact]
+        public void ProxyIdentityForAListedMachinePutsItOnTheProxy()
+        {
+            var serial = TestDb.NewSerial();
+            var plain = new Smartbinder(TestDb.Client, serial, TestDb.Log);
+            plain.Shutdown();
+            var info = plain.DataStore.Information;
+            TestDb.Eventually(() => info.All<SmartBinderInfo>().Count(), n => n == 1);
+
+            using (var form = new Form1())
+            {
+                form.Show();
+                var listed = form.machineList.Items.Cast<Smartbinder>().Single(b => b.SerialNumber == serial);
+                var index = form.machineList.Items.IndexOf(listed);
+                form.identityBox.Text = "NS" + serial.Substring(2);
+                form.proxyBox.Text = "127.0.0.1";
+                form.connectButton.PerformClick();
+
+                var proxied = (Smartbinder)form.machineList.Items[index];
+                Assert.NotSame(listed, proxied);
+                Assert.Equal(serial, proxied.SerialNumber);
+                Assert.False(listed.Online);
+                Assert.True(proxied.Online);
+                form.Close();
+                TestDb.Stop(proxied);
+            }
+            TestDb.Eventually(() => info.All<SmartBinderInfo>().Single().UseProxy, p => p);
         }
 
         [Fact]
@@ -128,8 +241,7 @@ namespace SmartReports.Tests
                 }
                 finally
                 {
-                    binder.Online = false;
-                    binder.Shutdown();
+                    TestDb.Stop(binder);
                 }
             }
             Assert.Equal(new[] { "f", "n", "f" }, requests.Take(3).Select(r => r.Command));
@@ -162,8 +274,7 @@ namespace SmartReports.Tests
                 }
                 finally
                 {
-                    again.Online = false;
-                    again.Shutdown();
+                    TestDb.Stop(again);
                 }
             }
         }

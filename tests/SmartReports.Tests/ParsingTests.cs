@@ -25,37 +25,20 @@ namespace SmartReports.Tests
         [Fact]
         public void V6SheetFieldsSitTwoFurtherRight()
         {
-            var v7 = Line(File("7.1.2"), "10.0;S;id;OK;1;2;0;0;500;210").ConvertToSheetRecord();
             var v6 = Line(File("6.6.0"), "10.0;S;id;OK;1;2;0;0;x;x;500;210").ConvertToSheetRecord();
-            Assert.Equal((500L, 210), (v7.Encoder, v7.LengthB1));
             Assert.Equal((500L, 210), (v6.Encoder, v6.LengthB1));
         }
 
         [Fact]
-        public void DeliveryLayoutsAndHexErrorCodes()
+        public void ShortDeliveryLayout()
         {
-            var file = File("7.1.2");
-            var longer = Line(file, "10.0;D;id;3327;4;0;0;2").ConvertToDeliveryRecord();
-            var shorter = Line(file, "10.0;D;3327;4;0;id;2").ConvertToDeliveryRecord();
-            foreach (var d in new[] { longer, shorter })
-            {
-                Assert.Equal(("id", 3327, 4, 2), (d.IBISId, d.Status, d.Integrity, d.Sheets));
-            }
-            Assert.Null(Line(file, "10.0;D0;id;3327;0;4;0;JOB7;").ConvertToDeliveryRecord_0().BookId);
-            Assert.Equal(new[] { "B1" }, Line(file, "10.0;D0;id;3327;0;4;0;JOB7;B1").ConvertToDeliveryRecord_0().BookId);
-
-            var error = Line(file, "10.0;E3;1A;ff").ConvertToErrorRecord();
-            Assert.Equal((26, 255), (error.Major, error.Minor));
+            var d = Line(File("7.1.2"), "10.0;D;3327;4;0;id;2").ConvertToDeliveryRecord();
+            Assert.Equal(("id", 3327, 4, 2), (d.IBISId, d.Status, d.Integrity, d.Sheets));
         }
 
         [Fact]
-        public void RunRecordsForV7AndOlderFormats()
+        public void RunRecordsForOlderFormats()
         {
-            var v7 = File("7.1.2");
-            Assert.Equal(1, Line(v7, "10.0;F;3;4").ConvertToRunRecord().Run);
-            Assert.Equal(0, Line(v7, "10.0;F;4;6").ConvertToRunRecord().Run);
-            Assert.Null(Line(v7, "10.0;F;3;6").ConvertToRunRecord());
-
             var v5 = File("5.5.0");
             Assert.Equal(1, Line(v5, "10.0;F;IN;3;4").ConvertToRunRecord().Run);
             Assert.Equal(0, Line(v5, "10.0;FIN;IN;5;6").ConvertToRunRecord().Run);

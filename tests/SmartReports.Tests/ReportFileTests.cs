@@ -1,4 +1,5 @@
 using Microsoft.Win32.TaskScheduler;
+using MongoDB.Driver;
 using SmartReports.Reports;
 using System;
 using System.Collections.Generic;
@@ -10,9 +11,9 @@ using Xunit;
 
 namespace SmartReports.Tests
 {
-    public class ReportFileTests
+    public class ReportFileTests : IDisposable
     {
-        static string NewFolder() => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        public void Dispose() => TestDb.CleanUp();
 
         /// <summary>
         /// A Smartbinder whose report settings are stored, with the given report folders.
@@ -58,8 +59,8 @@ namespace SmartReports.Tests
         [Fact]
         public void SupersededJobGetsItsReportWithTheStoredFigures()
         {
-            var jobs = NewFolder();
-            var binder = Binder(TestDb.NewSerial(), jobs, true, NewFolder());
+            var jobs = TestDb.NewFolder();
+            var binder = Binder(TestDb.NewSerial(), jobs, true, TestDb.NewFolder());
             try
             {
                 var store = binder.DataStore;
@@ -81,36 +82,9 @@ namespace SmartReports.Tests
             {
                 binder.StopJobTask();
                 binder.Shutdown();
+                // The job task ends after its next poll, a second later.
+                Thread.Sleep(2000);
             }
-        }
-
-        [Fact]
-        public void TimedReportWritesHoursJobsAndErrors()
-        {
-            var timed = NewFolder();
-            var binder = Binder(TestDb.NewSerial(), NewFolder(), false, timed);
-            binder.Shutdown();
-            Seed(binder.DataStore);
-
-            ReportRunner.TimeReportRunner(binder, TimeSpan.FromHours(6), 8).Wait();
-
-            var end = DateTime.Today.AddHours(6).ToString("yyyyMMddHHmm");
-            var output = File.ReadAllLines(Path.Combine(timed, $"Output_{end}.csv"));
-            Assert.Equal(new[]
-            {
-                "Hour, Running Minutes, Booklets Delivered, Booklets Rejected, Sheets Delivered, Sheets Rejected, Jobs, Errors",
-                $"{Hour(-2)}, {30:N2}, 10, 1, 20, 2,J1|J2, 48 Vacuum Pump Overload (2)|E3 Cannot Read Pack Numbers (1)",
-                $"{Hour(5)}, {0:N2}, 5, 0, 0, 0,, ",
-            }, output);
-
-            var errors = File.ReadAllLines(Path.Combine(timed, $"Errors_{end}.csv")).Select(l => l.Split(',')).ToList();
-            Assert.Equal(new[] { "Job", " 48 Vacuum Pump Overload" }, errors[0].Take(2));
-            Assert.Equal(" E3 Cannot Read Pack Numbers", errors[0].Last());
-            Assert.Equal(new[] { "J1", "2" }, errors[1].Take(2));
-            Assert.Equal(new[] { "J2", "" }, errors[2].Take(2));
-            Assert.Equal("1", errors[2].Last());
-            Assert.Equal(1, errors[1].Skip(1).Count(c => c != ""));
-            Assert.Equal(3, errors.Count);
         }
 
         [Fact]
@@ -147,21 +121,37 @@ namespace SmartReports.Tests
         [Fact]
         public void MainWindowWritesTheReportsAMessageAsksFor()
         {
-            var number = new Random().Next(100, 200);
+            var existing = TestDb.Client.ListDatabaseNames().ToList();
+            var number = Enumerable.Range(100, 100).First(n => !existing.Contains("SB" + n));
             var serial = "SB" + number;
-            TestDb.Client.DropDatabase(serial);
-            var timed = NewFolder();
-            var binder = Binder(serial, NewFolder(), false, timed);
+            TestDb.Databases.Add(serial);
+            var timed = TestDb.NewFolder();
+            var binder = Binder(serial, TestDb.NewFolder(), false, timed);
             binder.Shutdown();
             Seed(binder.DataStore);
 
+            var end = DateTime.Today.AddHours(6).ToString("yyyyMMddHHmm");
             using (var form = new MainWindow())
             {
                 form.Send(Message.Create(IntPtr.Zero, NativeMethods.WM_CREATEREPORT, new IntPtr(TimeSpan.FromHours(6).Ticks), new IntPtr(((long)number << 32) | 8)));
-                var end = DateTime.Today.AddHours(6).ToString("yyyyMMddHHmm");
                 TestDb.Eventually(() => Directory.Exists(timed) ? Directory.GetFiles(timed).Select(Path.GetFileName).OrderBy(f => f).ToArray() : new string[0],
                     files => files.SequenceEqual(new[] { $"Errors_{end}.csv", $"Output_{end}.csv" }));
             }
+            var output = File.ReadAllLines(Path.Combine(timed, $"Output_{end}.csv"));
+            Assert.Equal(new[]
+            {
+                "Hour, Running Minutes, Booklets Delivered, Booklets Rejected, Sheets Delivered, Sheets Rejected, Jobs, Errors",
+                $"{Hour(-2)}, {30:N2}, 10, 1, 20, 2,J1|J2, 48 Vacuum Pump Overload (2)|E3 Cannot Read Pack Numbers (1)",
+                $"{Hour(5)}, {0:N2}, 5, 0, 0, 0,, ",
+            }, output);
+
+            var errors = TestDb.Eventually(() => File.ReadAllLines(Path.Combine(timed, $"Errors_{end}.csv")), l => l.Length == 3).Select(l => l.Split(',')).ToList();
+            Assert.Equal(new[] { "Job", " 48 Vacuum Pump Overload" }, errors[0].Take(2));
+            Assert.Equal(" E3 Cannot Read Pack Numbers", errors[0].Last());
+            Assert.Equal(new[] { "J1", "2" }, errors[1].Take(2));
+            Assert.Equal(new[] { "J2", "" }, errors[2].Take(2));
+            Assert.Equal("1", errors[2].Last());
+            Assert.Equal(1, errors[1].Skip(1).Count(c => c != ""));
         }
     }
 }

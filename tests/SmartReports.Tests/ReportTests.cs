@@ -10,8 +10,10 @@ namespace SmartReports.Tests
     /// <summary>
     /// The reports of a machine one hour ahead of UTC.
     /// </summary>
-    public class ReportTests
+    public class ReportTests : IDisposable
     {
+        public void Dispose() => TestDb.CleanUp();
+
         static DateTime Utc(int day, int hour) => new DateTime(2026, 12, day, hour, 0, 0, DateTimeKind.Utc);
 
         static DateTime Local(int day, int hour) => new DateTime(2026, 12, day, hour, 0, 0);

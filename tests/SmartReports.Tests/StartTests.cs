@@ -1,12 +1,15 @@
 using MongoDB.Bson;
+using System;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
 namespace SmartReports.Tests
 {
-    public class StartTests
+    public class StartTests : IDisposable
     {
+        public void Dispose() => TestDb.CleanUp();
+
         [Fact]
         public void SmartbinderStoresItsRecordsAndASecondOneReadsThemBack()
         {
@@ -33,6 +36,7 @@ namespace SmartReports.Tests
         {
             var serial = TestDb.NewSerial();
             var other = "Other" + serial.Substring(2);
+            TestDb.Databases.Add(other);
             TestDb.Client.GetDatabase(serial).GetCollection<BsonDocument>("Marker").InsertOne(new BsonDocument("a", 1));
             TestDb.Client.GetDatabase(other).GetCollection<BsonDocument>("Marker").InsertOne(new BsonDocument("a", 1));
 
