@@ -42,7 +42,7 @@ case "$1" in
     runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
     out="$(mktemp)"
     display
-    (cd tests/SmartReports.Tests/bin/Debug/net48 && mono "$runner" SmartReports.Tests.dll -noshadow) 2>&1 | tee "$out" || true
+    (cd tests/SmartReports.Tests/bin/Debug/net48 && TZ=Europe/Berlin mono "$runner" SmartReports.Tests.dll -noshadow) 2>&1 | tee "$out" || true
     total=$(grep -oP 'Total: \K[0-9]+' "$out" | tail -1)
     failed=$(( $(grep -oP 'Errors: \K[0-9]+' "$out" | tail -1) + $(grep -oP 'Failed: \K[0-9]+' "$out" | tail -1) ))
     skipped=$(grep -oP 'Skipped: \K[0-9]+' "$out" | tail -1)

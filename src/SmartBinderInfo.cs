@@ -35,7 +35,7 @@ namespace SmartReports
         /// <summary>
         /// The latest time that analysis of right shifts has reached for this SmartBinder.
         /// </summary>
-        [BsonDateTimeOptions(Kind = DateTimeKind.Unspecified)]
+        [BsonDateTimeOptions(Kind = DateTimeKind.Utc)]
         public DateTime CurrentAnalysisPeriodStartsAt { get; set; }
 
         public bool RunningAtStartOfPeriod { get; set; }
