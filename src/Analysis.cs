@@ -394,7 +394,7 @@ namespace SmartReports
         {
           latest = new RunSummary() { Start = Run.Time, Finish = null, Duration = null, Error = -1 };
           // The insert is waited for, so latest.Id is set when the run is later replaced.
-          Task.WaitAll(new Task[] { _dataStore.RunSummaries.AddAsync(latest) });
+          _dataStore.RunSummaries.AddAsync(latest).Wait();
           Console.WriteLine($"Run starting at {latest.Start}");
         }
         else if (latest != null && Run.Run == 0)
