@@ -4,6 +4,7 @@ using NetMQ.Sockets;
 using SmartReports.Repository;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -125,7 +126,6 @@ namespace SmartReports
                         }
                     }
                 }
-                Collecting = false;
             }
             catch (Exception e)
             {
@@ -133,6 +133,7 @@ namespace SmartReports
             }
             finally
             {
+                Collecting = false;
                 if (_currentFile == null)
                 {
                     _dataStore.Log.Info($"Stopping collection for {_smartBinderInfo.SerialNumber}, no files");
@@ -288,7 +289,8 @@ namespace SmartReports
                     }
                     else
                     {
-                        _dataStore.Log.Debug($"Empty Frame in response to {messageFromServer[1].ToString()}");
+                        _dataStore.Log.Debug($"Empty Frame in response to {messageFromServer.Last.ToString()}");
+                        received = false;
                     }
                 }
             } while (!received && _online);
@@ -323,11 +325,12 @@ namespace SmartReports
             if (chunk.BytesRecevied > 0)
             {
                 IEnumerable<string> newLines;
-                using (var reader = new LineReader())
+                LineReader reader;
+                using (reader = new LineReader())
                 {
                     newLines = reader.GetAllLines(messageFromServer[6].ToByteArray(false));
                 }
-                ProcessLines(newLines, messageFromServer[3].ConvertToString()); //it checks to see if it's a new logfile here
+                ProcessLines(newLines, messageFromServer[3].ConvertToString(), reader); //it checks to see if it's a new logfile here
                 _currentFile.FileSize = messageFromServer[4].ConvertToInt64(); // also set by process last file in collection
                 UpdateLogFileRecord(_currentFile);
             }
@@ -348,7 +351,7 @@ namespace SmartReports
         /// Every row, including rows that fail to parse, counts toward Lines and Bytes. This keeps
         /// the next chunk offset aligned with the remote file.
         /// </summary>
-        private void ProcessLines(IEnumerable<string> lines, string sourceFile)
+        private void ProcessLines(IEnumerable<string> lines, string sourceFile, LineReader reader)
         {
             //collect new records while reading file, once end reached, put them into a repository in one go.
 
@@ -379,9 +382,9 @@ namespace SmartReports
                     _dataStore.Log.Info("Cannot Parse " + row + ", " + sourceFile);
                 }
                 _currentFile.Lines++;
-                // The offset assumes one byte per character plus a CRLF ending. For example, a
-                // 40-character row advances Bytes by 42.
-                _currentFile.Bytes += row.Length + 2; //crlf is 2 chrs	
+                // The offset counts one byte per character plus the row's line break. For example, a
+                // 40-character row ended by CRLF advances Bytes by 42.
+                _currentFile.Bytes += row.Length + reader.LineBreakLength;
             }
             _dataStore.LogRecords.AddAsync<DatabaseRecord>(newRecords); // pass the external list
         }
@@ -486,7 +489,7 @@ namespace SmartReports
         private bool IsHeader(string[] elements)
         {
             // A first field that is not a number, or that is zero, marks a header row.
-            return !(Double.TryParse(elements[0], out double count)) || count == 0;
+            return !(Double.TryParse(elements[0], NumberStyles.Float, CultureInfo.InvariantCulture, out double count)) || count == 0;
         }
 
         private bool TryParse(string[] elements)
@@ -524,6 +527,7 @@ namespace SmartReports
             {
                 if (!Collecting)
                 {
+                    Collecting = true;
                     StartCollecting();
                 }
             }

@@ -26,7 +26,7 @@ namespace SmartReports
             //IBIS logging has different records which are comma separated..           
 
             //Convert to a numnber if possible
-            if (double.TryParse(elements[0], out double value))
+            if (double.TryParse(elements[0], NumberStyles.Float, CultureInfo.InvariantCulture, out double value))
             {
                 RecordTimeStamp = value;
                 // Relative timestamps move the file's day counter, so lines must be built in file
@@ -35,6 +35,8 @@ namespace SmartReports
             }
             else
             {
+                if (_elements.Length < 2)
+                    _elements = new[] { elements[0], "" };
                 _elements[1] = "";
             }
             _currentFile = currentFile;
@@ -189,7 +191,7 @@ namespace SmartReports
 
 
         /// <summary>
-        /// Values above one day are seconds since 1 Jan 1601 UTC; smaller ones are seconds past the
+        /// Values above one day are seconds since 1 Jan 1970 UTC; smaller ones are seconds past the
         /// file's local midnight.
         /// </summary>
         internal DateTime FindRecordTime(double recordTimeStamp, LogFileRecord currentFile)
@@ -199,7 +201,7 @@ namespace SmartReports
             
             if (recordTimeStamp > secondsPerDay)
             {
-                DateTime valueOfZeroTicks = new DateTime(1601, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                DateTime valueOfZeroTicks = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                 return valueOfZeroTicks.AddSeconds(recordTimeStamp);
             }
 

@@ -16,14 +16,19 @@ namespace SmartReports
         public LineReader()
         {
         }
+
+        /// <summary>
+        /// The length of the line break after the line last returned.
+        /// </summary>
+        public int LineBreakLength { get; private set; }
         private int GetLineBreak(int startIndex, byte[] buffer)
         {
             int fileBufferLength = buffer.Length;
 
             for (int i = startIndex; i < fileBufferLength; i++)
             {
-                // Only CR marks a break; a lone LF stays inside the line.
-                if (buffer[i] == CarriageReturn)
+                // CR or LF marks a break.
+                if (buffer[i] == CarriageReturn || buffer[i] == LineFeed)
                 {
                     return i;
                 }
@@ -37,21 +42,22 @@ namespace SmartReports
             //IBIS switch between CR/LF line endings in their log files,
             //depending on the age of the software that wrote it.
 
-            //Look for \r and treat it as the start of a two character line break.
+            //Look for \r or \n; \r followed by \n is a two character line break.
 
             int breakPosition = 0, prevPos = 0;
 
             
-            // Text after the last CR is never returned, so a final line without a break is
+            // Text after the last break is never returned, so a final line without a break is
             // dropped.
             while ((breakPosition = GetLineBreak(breakPosition, buffer)) > -1)
             {                              
 
                 string message = Encoding.ASCII.GetString(buffer, prevPos, breakPosition - prevPos);
+                //carriage return + line feed, or a lone carriage return or line feed
+                LineBreakLength = buffer[breakPosition] == CarriageReturn && breakPosition + 1 < buffer.Length && buffer[breakPosition + 1] == LineFeed ? 2 : 1;
                 yield return message;
 
-                //carriage return + line feed
-                breakPosition += 2;
+                breakPosition += LineBreakLength;
                 prevPos = breakPosition;
                 
             }   

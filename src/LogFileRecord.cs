@@ -127,7 +127,7 @@ namespace SmartReports
             //Before we move onto THIS TimeZone (not the same as that if they are different)...
             DateTime localTime = DateTime.ParseExact(
     HeaderContents[2] + " " + HeaderContents[3],
-     "MM-dd-yyyy HH:mm:ss", CultureInfo.CurrentCulture);
+     "MM-dd-yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 
             // Midnight local to the binder, which relative timestamps are added to.
             BaseDate = localTime.Date;

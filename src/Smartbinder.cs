@@ -201,8 +201,10 @@ namespace SmartReports
 
             if (address != string.Empty)
             {
-                if (_collector == null)
+                // A new address, such as a changed proxy, takes a new collector.
+                if (_collector?.SocketAddress != address)
                 {
+                    _collector?.SetOnline(false);
                     _dataStore.Log.Debug("Connect " + SerialNumber + " to: " + address + ", using proxy " + _proxyAddress);
                     _collector = new DataCollector(address, _dataStore);
                 }

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace SmartReports.Tests
@@ -44,6 +45,9 @@ namespace SmartReports.Tests
                     "32410.0;D0;ibis3;3327;0;4;0;JOB7;B1;B2",
                     "32420.0;FIN;5;6",
                 });
+            // The second file's lines end in LF alone.
+            var log2 = Path.Combine(folder, "log2.txt");
+            File.WriteAllText(log2, File.ReadAllText(log2).Replace("\r\n", "\n"));
             var serial = TestDb.NewSerial();
             using (var server = new LogServer.LogServer(folder, "127.0.0.1", Zone))
             {
@@ -127,6 +131,35 @@ namespace SmartReports.Tests
                 finally
                 {
                     TestDb.Stop(again);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A line that cannot be read ends the collection; once mended, going online again
+        /// collects it.
+        /// </summary>
+        [Fact]
+        public void CollectionEndedByAFaultStartsAgainWhenOnline()
+        {
+            var folder = TestDb.LogFolder(new[] { "7.1.2;SB;12-01-2026;08:00:00", "29700.0;D0;d1;bad;0;2;0;J1;" });
+            using (var server = new LogServer.LogServer(folder, "127.0.0.1", Zone))
+            {
+                server.Start();
+                var binder = new Smartbinder(TestDb.Client, TestDb.NewSerial(), TestDb.Log);
+                try
+                {
+                    binder.ConnectTo("127.0.0.1", string.Empty);
+                    var collector = (DataCollector)typeof(Smartbinder).GetField("_collector", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(binder);
+                    TestDb.Eventually(() => collector.Collecting, c => !c);
+                    File.WriteAllText(Path.Combine(folder, "log1.txt"), "7.1.2;SB;12-01-2026;08:00:00\r\n29700.0;D0;d1;3327;0;2;0;J1;\r\n");
+                    binder.Online = false;
+                    binder.Online = true;
+                    TestDb.Eventually(() => binder.DataStore.LogRecords.All<DatabaseRecord>().OfType<DeliveryRecord>().Count(), n => n == 1);
+                }
+                finally
+                {
+                    TestDb.Stop(binder);
                 }
             }
         }
@@ -270,7 +303,16 @@ namespace SmartReports.Tests
                     again.ConnectTo(string.Empty, string.Empty);
                     Assert.False(again.Online);
                     again.ProxyAddress = "127.0.0.1";
-                    TestDb.Eventually(() => store.ProcessedLogfiles.All<LogFileRecord>().Count(), n => n == 1);
+                    TestDb.Eventually(() => store.ProcessedLogfiles.All<LogFileRecord>().SingleOrDefault()?.Lines, n => n == 2);
+
+                    // A changed proxy address moves the collection there.
+                    var moved = TestDb.LogFolder(new[] { "7.1.2;SB;12-01-2026;08:00:00", "28816.0;F;3;4", "28817.0;F;5;6" });
+                    using (var proxy = new LogServer.LogServer(moved, "127.0.0.2", Zone))
+                    {
+                        proxy.Start();
+                        again.ProxyAddress = "127.0.0.2";
+                        TestDb.Eventually(() => store.ProcessedLogfiles.All<LogFileRecord>().Single().Lines, n => n == 3);
+                    }
                 }
                 finally
                 {

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Xunit;
 
@@ -55,9 +57,27 @@ namespace SmartReports.Tests
             Assert.Equal(new DateTime(2026, 12, 1, 23, 53, 20), late.RecordTimeUtc);
             Assert.Equal(new DateTime(2026, 12, 2, 0, 0, 10), early.RecordTimeUtc);
 
-            var absolute = Line(file, "13400000000.5;S");
-            Assert.Equal(new DateTime(1601, 1, 1).AddSeconds(13400000000.5), absolute.RecordTimeUtc);
+            var absolute = Line(file, "1471464823.901;S");
+            Assert.Equal(new DateTime(2016, 8, 17, 20, 13, 43, 901), absolute.RecordTimeUtc);
             Assert.Equal(1, file.AddDays);
+        }
+
+        [Fact]
+        public void LinesReadAlikeUnderACommaCultureOrWithOneField()
+        {
+            var saved = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(29400.5, Line(File("7.1.2"), "29400.5;S").RecordTimeStamp);
+                var isHeader = typeof(DataCollector).GetMethod("IsHeader", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.True((bool)isHeader.Invoke(new DataCollector("", null), new object[] { new[] { "7.1.2", "SB" } }));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = saved;
+            }
+            Assert.Equal("", Line(File("7.1.2"), "x").Identifier);
         }
 
         [Fact]
@@ -67,6 +87,7 @@ namespace SmartReports.Tests
             {
                 var lines = reader.GetAllLines(Encoding.ASCII.GetBytes("a;1\r\nb;2\r\nc;3")).ToList();
                 Assert.Equal(new[] { "a;1", "b;2" }, lines);
+                Assert.Equal(new[] { "a;1", "b;2", "c;3" }, reader.GetAllLines(Encoding.ASCII.GetBytes("a;1\rb;2\nc;3\r\nd;4")));
             }
         }
     }
