@@ -47,9 +47,11 @@ namespace SmartReports
     {
       // Code to only analyse the last hour - need to read the stored value
       var Information = _dataStore.Information.All<SmartBinderInfo>().FirstOrDefault();
-      // Blocks the thread until an information document exists. There is no timeout.
+      // Waits until an information document exists, or until cancellation is requested.
       while (Information == null)
       {
+        if (Token.IsCancellationRequested)
+          return;
         System.Threading.Thread.Sleep(500);
         Information = _dataStore.Information.All<SmartBinderInfo>().FirstOrDefault();
       }
@@ -74,9 +76,10 @@ namespace SmartReports
         await AnalyseErrorsForPeriodAsync(allRecords, start);
         await AnalyseReprintsForPeriodAsync(allRecords, start);
         AnalyseRunsForPeriod(allRecords);
-        // Find out what the highest time stamp is in the database, if there is one
+        // Find out what the earliest time stamp past this hour is in the database, if there is one
         var greatestFound = _dataStore.LogRecords.All<DatabaseRecord>()
           .Where(Doc => Doc.Time >= finish)
+          .OrderBy(doc => doc.Time)
           .Select(doc => doc.Time)
           .FirstOrDefault();
         // FirstOrDefault on DateTime gives MinValue when no record lies past this hour. In that
@@ -141,6 +144,7 @@ namespace SmartReports
         catch (Exception e)
         {
           _dataStore.Log.Error("Exception", e);
+          throw;
         }
       }
     }
@@ -197,6 +201,7 @@ namespace SmartReports
       catch (Exception e)
       {
         _dataStore.Log.Error("Exception", e);
+        throw;
       }
       return RunningAtEndofPeriod;
     }
@@ -373,6 +378,7 @@ namespace SmartReports
         catch (Exception e)
         {
           _dataStore.Log.Error("Exception", e);
+          throw;
         }
       }
     }

@@ -109,7 +109,7 @@ namespace SmartReports
         {
             DataTable table = CreateTable();
             // Falls back to "GMT Standard Time" when no time zone has been stored.
-            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault().TimeZone ?? "GMT Standard Time");
+            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault()?.TimeZone ?? "GMT Standard Time");
 
             var summariesByHour = _dataStore.OutputSummary.All<OutputSummary>().Where(doc => doc.HourFrom >= startUTC && doc.HourFrom < endUTC).OrderBy(doc => doc.HourFrom);
             FillTable(table, tzi, startUTC, summariesByHour);
@@ -118,7 +118,7 @@ namespace SmartReports
 
         public void UpdateTable()
         {
-            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault().TimeZone ?? "GMT Standard Time");
+            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault()?.TimeZone ?? "GMT Standard Time");
             DateTime startDateUtc;
             if (GetTable.Rows.Count > 0)
             {
@@ -142,8 +142,9 @@ namespace SmartReports
         }
 
         /// <summary>
-        /// Rows are matched by position: the nth summary fills the nth existing row, and a new row
-        /// is appended once the existing rows run out. Both Date and Time hold the local hour;
+        /// Rows are matched by position: the nth summary fills the nth existing row, all of it, a new
+        /// row is appended once the existing rows run out, and rows left over are removed. Both
+        /// Date and Time hold the local hour;
         /// their formats display the date and the time separately.
         /// </summary>
         private void FillTable(DataTable table, TimeZoneInfo tzi, DateTime startDateUtc, IOrderedQueryable<OutputSummary> summariesByHour)
@@ -155,8 +156,6 @@ namespace SmartReports
                 if (rowIndex + 1 > table.Rows.Count)
                 {
                     row = table.NewRow();
-                    row[0] = TimeZoneInfo.ConvertTimeFromUtc(summary.HourFrom, tzi);
-                    row[1] = TimeZoneInfo.ConvertTimeFromUtc(summary.HourFrom, tzi);
                     table.Rows.Add(row);
                 }
                 else
@@ -164,6 +163,9 @@ namespace SmartReports
                     row = table.Rows[rowIndex];
                 }
                 rowIndex++;
+                row.ItemArray = Enumerable.Repeat<object>(DBNull.Value, table.Columns.Count).ToArray();
+                row[0] = TimeZoneInfo.ConvertTimeFromUtc(summary.HourFrom, tzi);
+                row[1] = TimeZoneInfo.ConvertTimeFromUtc(summary.HourFrom, tzi);
 
                 if (summary.Errors != null)
                 {
@@ -179,6 +181,8 @@ namespace SmartReports
                     }
                 }
             }
+            while (table.Rows.Count > rowIndex)
+                table.Rows.RemoveAt(rowIndex);
         }
     }
 

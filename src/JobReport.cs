@@ -66,7 +66,7 @@ namespace SmartReports
             DataTable table = CreateTable();
 
             //Get the TimeZone for the current binder
-            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault().TimeZone ?? "GMT Standard Time");
+            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault()?.TimeZone ?? "GMT Standard Time");
 
             var summariesByJob = _dataStore.JobSummary.All<JobSummary>()
                                 .Where(doc => doc.Start >= startUTC && doc.Start < endUTC)
@@ -86,7 +86,7 @@ namespace SmartReports
         public void UpdateTable()
         {
             //Get the TimeZone for the current binder
-            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault().TimeZone ?? "GMT Standard Time");
+            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault()?.TimeZone ?? "GMT Standard Time");
 
             // Column 1 holds local start time, so it is converted back to UTC with the binder
             // zone; an empty table falls back to 1 Jan 2005.
@@ -116,15 +116,14 @@ namespace SmartReports
                                 .OrderBy(doc => doc.Start);  //Put's it in ascending order by start
 
 
-            // Rows are rewritten from index 0, so a table that already holds more rows than the
-            // query returns keeps its trailing rows.
+            // Rows are rewritten from index 0, and rows beyond the query's count are removed.
             FillTable(GetTable, tzi, lastProcessed , summariesByJob);
 
         }
 
         /// <summary>
-        /// Overwrites existing rows in order and appends new ones when the query runs past the
-        /// table's end.
+        /// Overwrites existing rows in order, appends new ones when the query runs past the
+        /// table's end and removes those left over.
         /// </summary>
         private void FillTable(DataTable table, TimeZoneInfo tzi, DateTime startDateUtc,IOrderedQueryable<JobSummary> summariesByJob)
         {
@@ -160,9 +159,12 @@ namespace SmartReports
                     // Integer percentage, truncated: 97 delivered and 3 rejected gives 97.
                     r[7] = 100 * summary.SheetsDelivered / (summary.SheetsDelivered + summary.SheetsRejected);
                 }
-                    
+                else
+                    r[7] = DBNull.Value;
                 
             }
+            while (table.Rows.Count > row)
+                table.Rows.RemoveAt(row);
 
 
         }

@@ -63,7 +63,7 @@ namespace SmartReports
             DataTable table = CreateTable();
 
             //Get the TimeZone for the current binder
-            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault().TimeZone ?? "GMT Standard Time");
+            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault()?.TimeZone ?? "GMT Standard Time");
 
             var summariesByHour = _dataStore.OutputSummary.All<OutputSummary>()
                                 .Where(doc => doc.HourFrom >= startUTC && doc.HourFrom < endUTC)
@@ -80,7 +80,7 @@ namespace SmartReports
         public void UpdateTable()
         {
             //Get the TimeZone for the current binder
-            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault().TimeZone ?? "GMT Standard Time");
+            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault()?.TimeZone ?? "GMT Standard Time");
 
             // Column 0 holds the local hour, converted back to UTC with the binder zone; an empty
             // table falls back to 1 Jan 2005.
@@ -109,8 +109,7 @@ namespace SmartReports
                                 .OrderBy(doc => doc.HourFrom);  //Put's it in ascending order by date
 
 
-            // Rows are rewritten from index 0, so rows beyond the query's count are left as they
-            // were.
+            // Rows are rewritten from index 0, and rows beyond the query's count are removed.
             FillTable(GetTable, tzi, lastProcessed, summariesByHour);
 
         }
@@ -153,9 +152,12 @@ namespace SmartReports
                     // Integer percentage, truncated: 199 delivered and 1 rejected gives 99.
                     r[7] = 100 * summary.SheetsDelivered / (summary.SheetsDelivered + summary.SheetsRejected);
                 }
-                    
+                else
+                    r[7] = DBNull.Value;
                 
             }
+            while (table.Rows.Count > row)
+                table.Rows.RemoveAt(row);
 
 
         }

@@ -70,7 +70,7 @@ namespace SmartReports {
             DataTable table = this.CreateTable();
             // The first Information record supplies the site time zone; when its TimeZone is null
             // the report falls back to "GMT Standard Time".
-            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault().TimeZone ?? "GMT Standard Time");
+            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault()?.TimeZone ?? "GMT Standard Time");
             // End is exclusive, so consecutive ranges such as midnight to midnight never count a
             // reprint twice.
             var reprints = _dataStore.ReprintList.All<Reprint>().Where(doc => doc.Time >= startUTC && doc.Time < endUTC).OrderBy(doc => doc.Time);
@@ -79,7 +79,7 @@ namespace SmartReports {
         }
 
         public void UpdateTable() {
-            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault().TimeZone ?? "GMT Standard Time");
+            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault()?.TimeZone ?? "GMT Standard Time");
             // The last row's Date holds local time, so it is converted back to UTC before use; an
             // empty table starts from 1 Jan 2005.
             DateTime lastTableDate = TimeZoneInfo.ConvertTimeToUtc(this.GetTable.Rows.Count > 0 ? (DateTime)this.GetTable.Rows[this.GetTable.Rows.Count - 1][0] : new DateTime(2005, 1, 1), tzi);
@@ -99,7 +99,7 @@ namespace SmartReports {
             foreach (Reprint reprint in Reprints) {
                 DataRow row;
                 // Rows are overwritten in place by position and only appended when the query
-                // returns more records than the table holds; surplus old rows are left untouched.
+                // returns more records than the table holds; surplus old rows are removed below.
                 if (counter + 1 > table.Rows.Count) {
                     row = table.NewRow();
                     table.Rows.Add(row);
@@ -114,6 +114,8 @@ namespace SmartReports {
                 row[2] = reprint.BookletId;
                 row[3] = reprint.IntegrityFlags;
             }
+            while (table.Rows.Count > counter)
+                table.Rows.RemoveAt(counter);
         }
     }
 }

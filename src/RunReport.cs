@@ -46,14 +46,14 @@ namespace SmartReports {
 
         public DataTable GetData(DateTime startUTC, DateTime endUTC) {
             DataTable table = this.CreateTable();
-            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault().TimeZone ?? "GMT Standard Time");
+            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault()?.TimeZone ?? "GMT Standard Time");
             var summariesByHour = _dataStore.OutputSummary.All<OutputSummary>().Where(doc => doc.HourFrom >= startUTC && doc.HourFrom < endUTC).OrderBy(doc => doc.HourFrom);
             this.FillTable(table, tzi, startUTC, summariesByHour);
             return table;
         }
 
         public void UpdateTable() {
-            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault().TimeZone ?? "GMT Standard Time");
+            TimeZoneInfo tzi = TimeZoneInfo.FindSystemTimeZoneById(_dataStore.Information.All<SmartBinderInfo>().FirstOrDefault()?.TimeZone ?? "GMT Standard Time");
             // Reads the local Date of the last row back into UTC; an empty table starts from 1 Jan
             // 2005.
             DateTime lastTableDate = TimeZoneInfo.ConvertTimeToUtc(this.GetTable.Rows.Count > 0 ? (DateTime)this.GetTable.Rows[this.GetTable.Rows.Count - 1][0] : new DateTime(2005, 1, 1), tzi);
@@ -77,13 +77,13 @@ namespace SmartReports {
                 DataRow row;
                 if (counter + 1 > table.Rows.Count) {
                     row = table.NewRow();
-                    // Date is set only when a row is first added; reused rows keep their existing
-                    // Date.
-                    row[0] = summaries.Key;
                     table.Rows.Add(row);
                 } else {
                     row = table.Rows[counter];
                 }
+                // A reused row is written afresh: its Date, and hours with no summary left empty.
+                row.ItemArray = Enumerable.Repeat<object>(DBNull.Value, table.Columns.Count).ToArray();
+                row[0] = summaries.Key;
                 foreach (var summary in summaries) {
                     // Column 0 is Date, so local hour h lands in column h + 1; for example, a
                     // local hour of 14:00 fills column "14:00". A second summary falling on the
@@ -92,6 +92,8 @@ namespace SmartReports {
                 }
                 counter++;
             }
+            while (table.Rows.Count > counter)
+                table.Rows.RemoveAt(counter);
         }
     }
 }

@@ -237,6 +237,7 @@ namespace SmartReports
                 tokenSource = new CancellationTokenSource();
                 var DB = client.GetDatabase(SerialNumber);
                 jobTask = ReportRunner.JobReportRunner(DB, this, ReportSettings.JobReportsLocation, tokenSource.Token);
+                jobTask.ContinueWith(t => _dataStore.Log.Error("Job task failed", t.Exception), TaskContinuationOptions.OnlyOnFaulted);
                 jobTask.Start();
 
                 _dataStore.Log.Info("Started Job task");

@@ -12,23 +12,23 @@ namespace SmartReports.Reports
     {
         /// <summary>
         /// Returned unstarted, so the caller must call Start. LongRunning gives the loop its own
-        /// thread, but the async lambda ends that thread's work at its first await.
+        /// thread, which it keeps until cancelled; an exception ends the loop and faults the task.
         /// </summary>
-        public static Task JobReportRunner(IMongoDatabase database, Smartbinder smartbinder, string location, System.Threading.CancellationToken cancellationToken) => new Task(async () =>
+        public static Task JobReportRunner(IMongoDatabase database, Smartbinder smartbinder, string location, System.Threading.CancellationToken cancellationToken) => new Task(() =>
         {
             var collection = database.GetCollection<JobSummary>("JobSummary");
             var sortBuilder = Builders<JobSummary>.Sort;
             var sortByFinish = sortBuilder.Descending(f => f.Finish);
             // Baseline is the most recently finished job already stored, so jobs finished before
             // start-up get no report. Null when the collection is empty.
-            var currentJob = await collection.Find(Builders<JobSummary>.Filter.Empty).Sort(sortByFinish).FirstOrDefaultAsync();
+            var currentJob = collection.Find(Builders<JobSummary>.Filter.Empty).Sort(sortByFinish).FirstOrDefault();
             // Polls once a second. A report is written only when a different job becomes the
             // newest by Finish.
             while (!cancellationToken.IsCancellationRequested)
             {
-                await Task.Delay(TimeSpan.FromSeconds(1));
+                Task.Delay(TimeSpan.FromSeconds(1)).Wait();
                 sortByFinish = sortBuilder.Descending(f => f.Finish);
-                var job = await collection.Find(Builders<JobSummary>.Filter.Empty).Sort(sortByFinish).FirstOrDefaultAsync();
+                var job = collection.Find(Builders<JobSummary>.Filter.Empty).Sort(sortByFinish).FirstOrDefault();
                 // No baseline yet (empty collection at start): adopt the first job seen without
                 // reporting it.
                 if (currentJob == null)
@@ -204,24 +204,24 @@ namespace SmartReports.Reports
                         continue;
                     }
 
+                    var errorsStart = currentRow.Length;
                     for (var i = 0; i < hour.Errors.Count; i++)
                     {
                         var error = hour.Errors[i];
 
-                        // Code 0 and unknown codes are skipped. The "|" separator is decided by
-                        // list position, not by what was written.
+                        // Code 0 and unknown codes are skipped. The "|" separator goes between the
+                        // errors written.
                         if (error.Error > 0)
                         {
                             var errorText = errorMessages.Find(e => e.Number == error.Error);
 
                             if (errorText != null)
                             {
+                                if (currentRow.Length > errorsStart)
+                                    currentRow.Append("|");
                                 // X2 writes the code in hexadecimal. For example, 72 becomes 48
                                 // and 227 becomes E3.
                                 currentRow.Append($"{error.Error:X2} {errorText.ErrorText} ({error.Count})");
-
-                                if (i < hour.Errors.Count - 1)
-                                    currentRow.Append("|");
                             }
                         }
                     }

@@ -83,6 +83,22 @@ namespace SmartReports.Tests
 
         static readonly DateTime Ten = Utc(10, 0);
 
+        /// <summary>
+        /// Records stored out of time order: the period moves on to the earliest later record, so
+        /// only hours with no records are skipped.
+        /// </summary>
+        [Fact]
+        public void PeriodSkipsOnlyHoursWithNoRecords()
+        {
+            var store = new SmartDataStore(TestDb.Client, TestDb.NewSerial(), TestDb.Log);
+            store.Information.AddAsync(new SmartBinderInfo { CurrentAnalysisPeriodStartsAt = Ten }).Wait();
+            store.ProcessedLogfiles.AddAsync(new LogFileRecord { LastRecord = Utc(14, 30) }).Wait();
+            store.LogRecords.AddAsync(new[] { 10, 14, 11 }.Select(h => (DatabaseRecord)new DeliveryRecord { Time = Utc(h, 10), Status = 3327, Sheets = 2 }).ToList()).Wait();
+
+            new Analysis(store).AnalyseByPeriodAsync(CancellationToken.None).Wait();
+            Assert.Equal(new[] { Ten, Utc(11, 0), Utc(14, 0) }, store.OutputSummary.All<OutputSummary>().OrderBy(h => h.HourFrom).Select(h => h.HourFrom));
+        }
+
         [Fact]
         public void RunTimeFromChangesOrFromTheStateCarriedIn()
         {

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -64,6 +65,7 @@ namespace SmartReports.Tests
             try
             {
                 var store = binder.DataStore;
+                var task = (System.Threading.Tasks.Task)typeof(Smartbinder).GetField("jobTask", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(binder);
                 var first = new JobSummary { JobID = "J1", Start = Hour(1), Finish = Hour(1).AddMinutes(10), BookletsDelivered = 1 };
                 store.JobSummary.AddAsync(first).Wait();
                 Thread.Sleep(2500);
@@ -77,6 +79,12 @@ namespace SmartReports.Tests
                 Thread.Sleep(200);
                 Assert.Equal($"{first.Start}, {first.Finish}, 7, 0, 14, 0", File.ReadAllLines(file)[1]);
                 Assert.False(File.Exists(Path.Combine(jobs, "Job_J2.csv")));
+                Assert.False(task.IsCompleted);
+
+                // A report that cannot be written ends the job task, not the program.
+                Directory.CreateDirectory(Path.Combine(jobs, "Job_J2.csv"));
+                store.JobSummary.AddAsync(new JobSummary { JobID = "J3", Start = Hour(3), Finish = Hour(3).AddMinutes(10) }).Wait();
+                TestDb.Eventually(() => task.IsFaulted, f => f);
             }
             finally
             {

@@ -50,6 +50,11 @@ namespace SmartReports.Tests
             report.UpdateTable();
             Assert.Equal(new object[] { Local(1, 13), 100 }, new[] { Row(report.GetTable, 2)[0], Row(report.GetTable, 2)[7] });
             Assert.Equal(3, report.GetTable.Rows.Count);
+
+            // A newer hour moves the 30-day window past the first; each row is written afresh.
+            store.OutputSummary.AddAsync(new OutputSummary { HourFrom = Utc(31, 11) }).Wait();
+            report.UpdateTable();
+            Assert.Equal(new object[] { Local(1, 12), DBNull.Value, 100, DBNull.Value }, new[] { Row(report.GetTable, 0)[0], Row(report.GetTable, 0)[7], Row(report.GetTable, 1)[7], Row(report.GetTable, 2)[7] });
         }
 
         [Fact]
@@ -69,6 +74,11 @@ namespace SmartReports.Tests
 
             report.UpdateTable();
             Assert.Equal(new object[] { "J2", DBNull.Value }, new[] { Row(report.GetTable, 1)[0], Row(report.GetTable, 1)[7] });
+
+            // The window moves past both jobs: their rows go.
+            store.JobSummary.AddAsync(new JobSummary { JobID = "J3", Start = Utc(31, 10).AddDays(2) }).Wait();
+            report.UpdateTable();
+            Assert.Equal(new object[] { "J3" }, report.GetTable.Rows.Cast<DataRow>().Select(r => r[0]));
         }
 
         [Fact]
@@ -89,6 +99,10 @@ namespace SmartReports.Tests
 
             report.UpdateTable();
             Assert.Equal(2, report.GetTable.Rows.Count);
+
+            store.OutputSummary.AddAsync(new OutputSummary { HourFrom = Utc(31, 11) }).Wait();
+            report.UpdateTable();
+            Assert.Equal(new object[] { Local(1, 12), DBNull.Value }, new[] { report.GetTable.Rows[0][0], report.GetTable.Rows[0]["48 Vacuum Pump Overload "] });
         }
 
         [Fact]
@@ -110,6 +124,11 @@ namespace SmartReports.Tests
                 Assert.Equal((Local(1, 0), 10, 20), (table.Rows[0][0], table.Rows[0]["00:00"], table.Rows[0]["23:00"]));
                 Assert.Equal((Local(2, 0), 30), (table.Rows[1][0], table.Rows[1]["00:00"]));
             }
+
+            // The window moves past the first day: the reused row gets the next day's date and hours.
+            store.OutputSummary.AddAsync(new OutputSummary { HourFrom = Utc(31, 23) }).Wait();
+            report.UpdateTable();
+            Assert.Equal((Local(2, 0), 30, DBNull.Value), (report.GetTable.Rows[0][0], report.GetTable.Rows[0]["00:00"], report.GetTable.Rows[0]["23:00"]));
         }
 
         [Fact]
@@ -125,6 +144,20 @@ namespace SmartReports.Tests
 
             report.UpdateTable();
             Assert.Equal(3, report.GetTable.Rows.Count);
+
+            store.ReprintList.AddAsync(new Reprint { Time = Utc(31, 12), BookletId = "B31" }).Wait();
+            report.UpdateTable();
+            Assert.Equal(new[] { "B12", "B31" }, report.GetTable.Rows.Cast<DataRow>().Select(r => r[2]));
+        }
+
+        [Fact]
+        public void ReportsOfAMachineWithNoInformationShowGreenwichTime()
+        {
+            var store = new SmartDataStore(TestDb.Client, TestDb.NewSerial(), TestDb.Log);
+            store.OutputSummary.AddAsync(new OutputSummary { HourFrom = Utc(1, 10) }).Wait();
+            var reports = new ISmartReport[] { new OutputReport(store), new JobReport(store), new ErrorReport(store), new RunReport(store), new ReprintReport(store) };
+            var tables = reports.Select(r => { r.UpdateTable(); return r.GetData(Utc(1, 0), Utc(2, 0)); }).ToList();
+            Assert.Equal(Local(1, 10), tables[0].Rows[0][0]);
         }
 
         [Fact]

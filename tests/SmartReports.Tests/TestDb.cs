@@ -26,15 +26,6 @@ namespace SmartReports.Tests
         public static readonly Logger Log = new Logger();
 
         /// <summary>
-        /// The analysis of a dropped machine, cancelled but waiting for its information record,
-        /// keeps a pool thread; more threads at hand keep the timing of the tests that follow.
-        /// </summary>
-        static TestDb()
-        {
-            ThreadPool.SetMinThreads(100, 100);
-        }
-
-        /// <summary>
         /// The databases and folders of the running test.
         /// </summary>
         public static readonly List<string> Databases = new List<string>();
