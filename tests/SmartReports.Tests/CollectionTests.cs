@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Xunit;
 
 namespace SmartReports.Tests
@@ -150,7 +149,7 @@ namespace SmartReports.Tests
                 try
                 {
                     binder.ConnectTo("127.0.0.1", string.Empty);
-                    var collector = (DataCollector)typeof(Smartbinder).GetField("_collector", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(binder);
+                    var collector = TestDb.Collector(binder);
                     TestDb.Eventually(() => collector.Collecting, c => !c);
                     File.WriteAllText(Path.Combine(folder, "log1.txt"), "7.1.2;SB;12-01-2026;08:00:00\r\n29700.0;D0;d1;3327;0;2;0;J1;\r\n");
                     binder.Online = false;

@@ -93,9 +93,15 @@ namespace SmartReports.Tests
         {
             binder.Online = false;
             binder.Shutdown();
-            var collector = (DataCollector)typeof(Smartbinder).GetField("_collector", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(binder);
+            var collector = Collector(binder);
             Eventually(() => collector == null || !collector.Collecting, stopped => stopped);
         }
+
+        /// <summary>
+        /// The machine's DataCollector, null before it first connects.
+        /// </summary>
+        public static DataCollector Collector(Smartbinder binder) =>
+            (DataCollector)typeof(Smartbinder).GetField("_collector", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(binder);
 
         /// <summary>
         /// Polls until the value passes the check, for up to 30 seconds.
