@@ -101,13 +101,13 @@ namespace SmartReports
                             // as _currentFile.Bytes gets to the end it returns zeros - then after maybe 15s it detects an update
                             // to save hitting the database so hard check it
                             // there might some more effecient about request a file count after a certain number of no updates, rather than a time. 
-                            if (chunk.BytesRecevied == 0 && files.Count == 1)
+                            if (chunk.BytesReceived == 0 && files.Count == 1)
                             {
                                 if (sleepPeriod < 5)
                                     sleepPeriod++;
                                 Thread.Sleep(1000 * (1 + sleepPeriod));
                             }
-                            else if (chunk.BytesRecevied < 25000 && files.Count == 1) //we're not quite at the end, try again in a bit
+                            else if (chunk.BytesReceived < 25000 && files.Count == 1) //we're not quite at the end, try again in a bit
                             {
                                 Thread.Sleep(1000);
                                 sleepPeriod = 0;
@@ -265,7 +265,7 @@ namespace SmartReports
                         if (messageFromServer[1].ConvertToString() == "n") //This is for me
                         {
                             chunkSummary = ProcessChunk(messageFromServer);
-                            _dataStore.Log.Debug($"Smartbinder responded with {chunkSummary.BytesRecevied} bytes at offset {offset}, remaining {chunkSummary.RemainingFiles}");
+                            _dataStore.Log.Debug($"Smartbinder responded with {chunkSummary.BytesReceived} bytes at offset {offset}, remaining {chunkSummary.RemainingFiles}");
                         }
                         else if (messageFromServer[1].ConvertToString() == "e")
                         {
@@ -300,13 +300,13 @@ namespace SmartReports
         /// <summary>
         /// Frames: an empty delimiter, then "n", then the offset, then the chunk size.
         /// </summary>
-        private static NetMQMessage RequestChunk(int CHUNK_SIZE, int offset)
+        private static NetMQMessage RequestChunk(int chunkSize, int offset)
         {
             var message = new NetMQMessage(4);
             message.AppendEmptyFrame();
             message.Append("n");
             message.Append(offset);
-            message.Append(CHUNK_SIZE);
+            message.Append(chunkSize);
             return message;
         }
 
@@ -320,9 +320,9 @@ namespace SmartReports
             ChunkResponse chunk = new ChunkResponse()
             {
                 RemainingFiles = messageFromServer[2].ConvertToInt32(),
-                BytesRecevied = messageFromServer[5].ConvertToInt32(),
+                BytesReceived = messageFromServer[5].ConvertToInt32(),
             };
-            if (chunk.BytesRecevied > 0)
+            if (chunk.BytesReceived > 0)
             {
                 IEnumerable<string> newLines;
                 LineReader reader;
@@ -338,7 +338,7 @@ namespace SmartReports
             // Fewer than 25000 bytes while other files remain means this file is finished.
             // Clearing _currentFile makes the next chunk start at offset 0, and its header creates
             // a new record.
-            if (_currentFile != null && chunk.BytesRecevied < 25000 && chunk.RemainingFiles > 1)
+            if (_currentFile != null && chunk.BytesReceived < 25000 && chunk.RemainingFiles > 1)
             {
                 RemoveAgedSheets(_currentFile, _sheetDictionary);
                 _currentFile = null;
@@ -549,7 +549,7 @@ namespace SmartReports
     internal class ChunkResponse
     {
         public int RemainingFiles { get; set; }
-        public int BytesRecevied { get; set; }
+        public int BytesReceived { get; set; }
         public bool Error { get; set; }
 
         public ChunkResponse()
