@@ -77,25 +77,25 @@ namespace SmartReports
         await AnalyseReprintsForPeriodAsync(allRecords, start);
         AnalyseRunsForPeriod(allRecords);
         // Find out what the earliest time stamp past this hour is in the database, if there is one
-        var greatestFound = _dataStore.LogRecords.All<DatabaseRecord>()
+        var earliestFound = _dataStore.LogRecords.All<DatabaseRecord>()
           .Where(Doc => Doc.Time >= finish)
           .OrderBy(doc => doc.Time)
           .Select(doc => doc.Time)
           .FirstOrDefault();
         // FirstOrDefault on DateTime gives MinValue when no record lies past this hour. In that
         // case the hour is left open and analysed again on the next pass.
-        var noRecords = greatestFound == DateTime.MinValue ? true : false;
+        var noRecords = earliestFound == DateTime.MinValue;
         if (!noRecords)
         {
           // If the hour is not complete
-          if (greatestFound - finish > new TimeSpan(1, 0, 0))
+          if (earliestFound - finish > new TimeSpan(1, 0, 0))
           {
             // If its more than 24 hours latest - it might be fake records
-            if (greatestFound - finish >= new TimeSpan(24, 0, 0))
+            if (earliestFound - finish >= new TimeSpan(24, 0, 0))
               // so dont consider the machine to be running
               stillRunning = false;
-            // Hiop on an hour from the last finish hour
-            finish = greatestFound.Date.AddHours(greatestFound.Hour);
+            // Hop on to the hour of that record
+            finish = earliestFound.Date.AddHours(earliestFound.Hour);
           }
           // For the new Information
           Information.CurrentAnalysisPeriodStartsAt = finish;
@@ -160,7 +160,7 @@ namespace SmartReports
       var Runs = allRecords.OfType<RunRecord>().ToList();
       // With no run-state changes in the hour, the state carried in from the previous hour decides
       // everything. If the machine was stopped, nothing is written for running time.
-      if (Runs.Count() == 0)
+      if (Runs.Count == 0)
       {
         if (AlreadyRunning)
         {
@@ -235,7 +235,7 @@ namespace SmartReports
 
           RunningMinutes = RunningMinutes + (Record.Time - ChangeRunning.Time);
         }
-        // hod the record for the next one
+        // hold the record for the next one
         ChangeRunning = Record;
       }
       RunningAtEndofPeriod = false;
@@ -281,7 +281,7 @@ namespace SmartReports
 
           // There is an ISSUE in that newer versions of the Manager write the JobId and the Integrity integer as recored in the log file
           // so we need to account for that yuk, the job id length is always 24 byte aligned hex and 
-          if (currentJob == null || (currentJob.JobID != delivery.JobID && delivery.JobID != null && ((delivery.Integrity & 15) == 0) && ((delivery.Status & 3327) == 3327)))
+          if (currentJob == null || (currentJob.JobID != delivery.JobID && delivery.JobID != null && ((delivery.Integrity & 15) == 0) && IsDelivered(delivery.Status)))
           {
             if (currentJob != null)
               await UpdateCurrentJob(currentJob);
@@ -289,7 +289,7 @@ namespace SmartReports
             await _dataStore.JobSummary.AddAsync(currentJob);
           }
           // Update booklets delivered  - rejected will never be 
-          if ((delivery.Status & 3327) == 3327)
+          if (IsDelivered(delivery.Status))
           {
             currentJob.BookletsDelivered++;
             currentJob.SheetsDelivered += delivery.Sheets;
@@ -360,10 +360,10 @@ namespace SmartReports
 
     private async Task AnalyseErrorsForPeriodAsync(IQueryable allRecords, DateTime start)
     {
-      var List = allRecords.OfType<ErrorRecord>().ToList();
-      if (List.Count() > 0)
+      var errorRecords = allRecords.OfType<ErrorRecord>().ToList();
+      if (errorRecords.Count > 0)
       {
-        var Errors = List.GroupBy(doc => doc.Major).Select(doc => new OutputSummary.ErrorInstance() { Error = doc.Key, Count = doc.Count() }).ToList();
+        var Errors = errorRecords.GroupBy(doc => doc.Major).Select(doc => new OutputSummary.ErrorInstance() { Error = doc.Key, Count = doc.Count() }).ToList();
         try
         {
           var SummaryThisPeriod = _dataStore.OutputSummary.All<OutputSummary>().FirstOrDefault(Doc => Doc.HourFrom == start);
@@ -420,7 +420,7 @@ namespace SmartReports
 
           Console.WriteLine($"Complete Run from {latest.Start} to {latest.Finish} lasting {latest.Duration} with {latest.Error} error.");
 
-          Task.WaitAll(new Task[] { _dataStore.RunSummaries.FindOneAndReplaceAsync(doc => doc.Id == latest.Id, latest) });
+          _dataStore.RunSummaries.FindOneAndReplaceAsync(doc => doc.Id == latest.Id, latest).Wait();
           latest = null;
         }
         else
