@@ -19,7 +19,7 @@ namespace SmartReports
         static void Main()
         {
             // Succeeds in the first copy; a later copy falls to the else branch.
-            if (mutex.WaitOne(TimeSpan.Zero, true) == true)
+            if (mutex.WaitOne(TimeSpan.Zero, true))
             {
                 //We're running for the first time...
                 var logPath =
@@ -49,10 +49,10 @@ namespace SmartReports
             else
             {
                 //Find the currently running instance
-                Process[] p = Process.GetProcessesByName("SmartReports");
+                Process[] processes = Process.GetProcessesByName("SmartReports");
                 Process current = Process.GetCurrentProcess();
 
-                foreach (Process process in p)
+                foreach (Process process in processes)
                 {
                     if (process.Id != current.Id)
                     {
@@ -83,15 +83,15 @@ namespace SmartReports
                             long binderId = ((long)int.Parse(args[3].Substring(2, 3)) << 32) | hours; //strip SB from the front
 
                             // Ticks need 64 bits, so IntPtr holds them only in a 64-bit process.
-                            IntPtr lparam = new IntPtr(startTimeTicks);
-                            IntPtr wparam = new IntPtr(binderId);
+                            IntPtr wparam = new IntPtr(startTimeTicks);
+                            IntPtr lparam = new IntPtr(binderId);
                             // The start ticks are passed as wparam and the machine and hours as
                             // lparam.
                             NativeMethods.PostMessage(
                                 process.MainWindowHandle,
                                 NativeMethods.WM_CREATEREPORT,
-                                lparam,
-                                wparam);
+                                wparam,
+                                lparam);
                         }
 
 
