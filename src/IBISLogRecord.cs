@@ -201,8 +201,8 @@ namespace SmartReports
             
             if (recordTimeStamp > secondsPerDay)
             {
-                DateTime valueOfZeroTicks = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-                return valueOfZeroTicks.AddSeconds(recordTimeStamp);
+                DateTime unixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                return unixEpoch.AddSeconds(recordTimeStamp);
             }
 
             

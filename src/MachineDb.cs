@@ -10,12 +10,12 @@ namespace SmartReports
     /// </summary>
     class MachineDb
     {
-        private IMongoClient _provider;
+        private IMongoClient _client;
 
         
         public MachineDb(IMongoClient connection)
         {
-            _provider = connection;
+            _client = connection;
         }
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace SmartReports
         /// </summary>
         public List<string> KnownMachines()
         {
-            List<MongoDB.Bson.BsonDocument> dbs = _provider.ListDatabases().ToList();
+            List<MongoDB.Bson.BsonDocument> dbs = _client.ListDatabases().ToList();
             List<string> machines = new List<string>();
             foreach (var db in dbs)
             {

@@ -69,11 +69,11 @@ namespace SmartReports {
 
         private void FillTable(DataTable table, TimeZoneInfo tzi, DateTime startDateUtc, IEnumerable<OutputSummary> summariesByHour) {
             // Records are grouped by the local calendar day of each hour.
-            var grouped_summaries = summariesByHour.GroupBy(doc => TimeZoneInfo.ConvertTimeFromUtc(doc.HourFrom, tzi).Date);
+            var groupedSummaries = summariesByHour.GroupBy(doc => TimeZoneInfo.ConvertTimeFromUtc(doc.HourFrom, tzi).Date);
 
             int counter = 0;
 
-            foreach (var summaries in grouped_summaries) {
+            foreach (var summaries in groupedSummaries) {
                 DataRow row;
                 if (counter + 1 > table.Rows.Count) {
                     row = table.NewRow();

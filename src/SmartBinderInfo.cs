@@ -16,7 +16,7 @@ namespace SmartReports
         public string DisplayName { get; set; }
 
         /// <summary>
-        /// Identify UTC offset in the format '+hh:mm'
+        /// The machine's time zone id, such as 'GMT Standard Time'
         /// </summary>
         public string TimeZone { get; set; }
 
@@ -29,7 +29,7 @@ namespace SmartReports
         /// The most recent time this SmartBinder recorded an online startup.
         /// Should be close to current time or last logged time.
         /// </summary>
-        [BsonDateTimeOptionsAttribute(Kind = DateTimeKind.Local)]
+        [BsonDateTimeOptions(Kind = DateTimeKind.Local)]
         public DateTime LastOnline { get; set; }
 
         /// <summary>

@@ -2,7 +2,6 @@ namespace SmartReports
 {
     using SmartReports.Repository;
     using IBIS.Logging;
-    using System.Data.SqlClient;
     using MongoDB.Driver;
     using MongoDB.Bson;
 

@@ -1,7 +1,6 @@
 namespace SmartReports
 {
     using System;
-    using System.Data.SqlClient;
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
@@ -42,7 +41,7 @@ namespace SmartReports
             if (identity.StartsWith("NS"))
             {
                 _useProxy = true;
-                serial = "SB" + identity.Substring(2, (identity.Length - 2));
+                serial = "SB" + identity.Substring(2);
             }
             else
             {

@@ -27,7 +27,6 @@ namespace SmartReports.Reports
             while (!cancellationToken.IsCancellationRequested)
             {
                 Task.Delay(TimeSpan.FromSeconds(1)).Wait();
-                sortByFinish = sortBuilder.Descending(f => f.Finish);
                 var job = collection.Find(Builders<JobSummary>.Filter.Empty).Sort(sortByFinish).FirstOrDefault();
                 // No baseline yet (empty collection at start): adopt the first job seen without
                 // reporting it.
@@ -50,7 +49,7 @@ namespace SmartReports.Reports
         /// Writes Job_&lt;JobID&gt;.csv in location, replacing any earlier file with that name,
         /// then shows a toast for one hour.
         /// </summary>
-        private static void GenerateReport(JobSummary job, Smartbinder smartbinder, String location)
+        private static void GenerateReport(JobSummary job, Smartbinder smartbinder, string location)
         {
             if (!Directory.Exists(location))
                 Directory.CreateDirectory(location);
@@ -274,16 +273,16 @@ namespace SmartReports.Reports
             // Records with Major 0 are excluded. ToList pulls the matching records into memory
             // before grouping.
             var errorGroup = smartbinder.DataStore.LogRecords.All<DatabaseRecord>().OfType<ErrorRecord>().Where(r => r.Time >= start && r.Time <= finish).Where(r => r.Major > 0).ToList().
-                GroupBy(r => r.Major, r => r.Major, (error, r) => (error, r.Count())).OrderBy(t => t.error).ToList();
+                GroupBy(r => r.Major, r => r.Major, (error, r) => (error, count: r.Count())).OrderBy(t => t.error).ToList();
 
             for (var i = 0; i < errorMessages.Count; i++)
             {
-                var errorNumber = errorMessages[i];
+                var errorMessage = errorMessages[i];
                 // When the code is absent, Find returns the default tuple (0, 0). The check below
                 // turns that into an empty cell instead of a 0.
-                var errorFound = errorGroup.Find(t => t.error == errorNumber.Number);
-                if (errorFound.error != 0 || errorFound.Item2 != 0)
-                    errors.Append(errorFound.Item2);
+                var errorFound = errorGroup.Find(t => t.error == errorMessage.Number);
+                if (errorFound.error != 0 || errorFound.count != 0)
+                    errors.Append(errorFound.count);
                 if (i < errorMessages.Count - 1)
                     errors.Append(",");
             }
